@@ -1,0 +1,14 @@
+namespace ZENVAREL.SerialEngine
+{
+    /// <summary>
+    /// Steps of a TCP connection, in order.
+    /// </summary>
+    public enum TcpConnectionProgress
+    {
+        Disconnected,
+        ResolvingHostName,
+        HostNameResolved,
+        Connecting,
+        Connected
+    }
+}

@@ -4,7 +4,6 @@ using System.IO.Packaging;
 using System.Xml;
 using System.Xml.Linq;
 using System.Drawing.Imaging;
-using ZENVAREL.Visualizer.Graphics;
 using System.Collections.Generic;
 using System.Linq;
 using SD = System.Drawing;
@@ -310,9 +309,9 @@ namespace ZENVAREL.Persistence
 		{
 			SD.Imaging.ImageFormat fmt = img.RawFormat;
 
-			if ((fmt == SD.Imaging.ImageFormat.Gif)
-			||  (fmt == SD.Imaging.ImageFormat.Png)
-			||  (fmt == SD.Imaging.ImageFormat.Jpeg))
+			if (fmt.Equals(SD.Imaging.ImageFormat.Gif)
+			||  fmt.Equals(SD.Imaging.ImageFormat.Png)
+			||  fmt.Equals(SD.Imaging.ImageFormat.Jpeg))
 			{
 				return fmt;
 			}

@@ -1,4 +1,3 @@
-using ZENVAREL.Visualizer.Graphics;
 using System;
 using System.Xml;
 using System.Xml.Linq;

@@ -3,7 +3,7 @@ namespace ZENVAREL.Protocols
     [MessageEncoderAttribute(typeof(IBinaryDestination),
         EncoderId,
         "MegunoLink binary encoder",
-        bInstallByDefault: true)]
+        bRegisterAsGlobalDestination: true)]
     public class BinaryDestination : MessageEncoder, IBinaryDestination
     {
         public const string EncoderId = "MLP.Enc.Binary";

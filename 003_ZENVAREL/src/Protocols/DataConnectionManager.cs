@@ -35,7 +35,7 @@ namespace ZENVAREL.Protocols
         /// <summary>
         /// Enumerate the class's data-event handlers
         /// </summary>
-        public IReadOnlyCollection<DataConnector> Connections
+        public IReadOnlyCollection<IDataConnector> Connections
         {
             get 
             {
@@ -83,12 +83,7 @@ namespace ZENVAREL.Protocols
             {
                 // No duplicate check: registering the same object and interface twice makes it
                 // found and invoked twice.
-                m_Connections.Add(new DataConnector()
-                {
-                    Name = strName,
-                    RegisteredType = Interface,
-                    Object = obj
-                });
+                m_Connections.Add(new DataConnector(strName, Interface, obj));
             }
         }
 

@@ -13,7 +13,7 @@ namespace ZENVAREL.Protocols
         public int GetHashCode(IDataContext obj)
         {
             // Null hashes to 0, matching Equals treating two nulls as equal.
-            return obj != null ? obj.HashCode : 0;
+            return obj != null ? obj.GetHashCode() : 0;
         }
     }
 }

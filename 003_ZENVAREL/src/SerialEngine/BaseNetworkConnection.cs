@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using ZENVAREL.Plot;
 using ZENVAREL.Protocols;
 using ZENVAREL.Services;
 

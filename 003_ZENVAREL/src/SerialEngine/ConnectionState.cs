@@ -9,6 +9,7 @@ namespace ZENVAREL.SerialEngine
         Disconnected,
         Connected,
         PartlyConnected,
+        SomeConnected = PartlyConnected,
         Connecting
     }
 }

@@ -1,5 +1,4 @@
 using System.Threading;
-using ZENVAREL.Plot;
 using ZENVAREL.Protocols;
 using System.Threading.Tasks;
 

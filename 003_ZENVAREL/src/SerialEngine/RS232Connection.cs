@@ -1,5 +1,4 @@
 using System;
-using ZENVAREL.Plot;
 using ZENVAREL.Protocols;
 using ZENVAREL.Services;
 

@@ -1,5 +1,4 @@
 using System;
-using ZENVAREL.Plot;
 using ZENVAREL.Protocols;
 using ZENVAREL.Services;
 
@@ -19,6 +18,7 @@ namespace ZENVAREL.SerialEngine
 				// Disconnected.
 				ConnectionState oldState = ConnectionState.Disconnected;
 				ConnectionState newState = ConnectionState.Disconnected;
+				SerialSource OldSource = m_CurrentSource;
 
 				// Unhook the outgoing source first so a later event or dispose from it no longer
 				// reaches this provider.
@@ -48,7 +48,8 @@ namespace ZENVAREL.SerialEngine
 				// the old one. Let's tell the world.
 				if(oldState != newState)
 				{
-					RaiseConnectionStateChanged();
+					// Cleared, the change is reported on the old source.
+					RaiseConnectionStateChanged(m_CurrentSource ?? OldSource);
 				}
 			}
 		}
@@ -79,9 +80,9 @@ namespace ZENVAREL.SerialEngine
 			EventHelper.Dispatch(SourceChanged, this, () => new SerialSourceEventArgs(m_CurrentSource));
 		}
 
-		private void RaiseConnectionStateChanged()
+		private void RaiseConnectionStateChanged(SerialSource Source)
 		{
-			EventHelper.Dispatch(this.ConnectionStateChanged, this, () => new ConnectionStateChanged(m_CurrentSource));
+			EventHelper.Dispatch(this.ConnectionStateChanged, this, () => new ConnectionStateChanged(Source));
 		}
 	}
 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using ZENVAREL.Plot;
 using ZENVAREL.Protocols;
 using ZENVAREL.Persistence;
 using System.Xml;

@@ -6,7 +6,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Xml;
 using System.Xml.Linq;
-using ZENVAREL.Plot;
 using ZENVAREL.Persistence;
 using ZENVAREL.Protocols;
 using ZENVAREL.Services;

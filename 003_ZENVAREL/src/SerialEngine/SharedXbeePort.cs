@@ -1,4 +1,3 @@
-using ZENVAREL.Common;
 using ZENVAREL.Persistence;
 using ZENVAREL.Protocols;
 using ZENVAREL.SerialEngine.Sources;

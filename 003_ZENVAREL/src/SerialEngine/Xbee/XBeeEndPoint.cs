@@ -23,7 +23,14 @@ namespace ZENVAREL.SerialEngine.Xbee
     {
         Unknown,
         Local,
-        Remote
+        Remote,
+        NotPresent,
+        /// <summary>
+        /// The local device that answers commands: the first to answer a node discovery.
+        /// </summary>
+        LocalCommandMaster,
+        LocalCommandAvailable,
+        southbound = LocalCommandMaster,
     }
     /// <summary>
     /// Role of the device in the XBee network.
@@ -34,5 +41,6 @@ namespace ZENVAREL.SerialEngine.Xbee
         Coordinator,
         Router,
         EndDevice,
+        NotPresent,
     }
 }

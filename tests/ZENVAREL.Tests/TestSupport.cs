@@ -1,0 +1,82 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using Xunit;
+using ZENVAREL.Protocols;
+using ZENVAREL.Protocols.DataInterface;
+using ZENVAREL.SerialEngine;
+
+// Tests share AppServices, which the program holds once.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace ZENVAREL.Tests
+{
+	/// <summary>
+	/// Collects what a source receives, as the program's handlers do.
+	/// </summary>
+	public class Received : IBinaryDataReceived
+	{
+		private readonly BlockingCollection<KeyValuePair<IDataContext, byte[]>> m_Packets = new BlockingCollection<KeyValuePair<IDataContext, byte[]>>();
+		private readonly List<byte> m_Bytes = new List<byte>();
+
+		public static Received On(SerialSource Source)
+		{
+			var r = new Received();
+			Source.DataDestinations.Register<IBinaryDataReceived>(r);
+			return r;
+		}
+
+		public void ProcessData(IDataContext Context, byte[] NewPacket)
+		{
+			m_Packets.Add(new KeyValuePair<IDataContext, byte[]>(Context, NewPacket));
+		}
+
+		/// <summary>
+		/// The next packet, with the context it came from; fails after five seconds.
+		/// </summary>
+		public KeyValuePair<IDataContext, byte[]> Next()
+		{
+			Assert.True(m_Packets.TryTake(out var p, 5000), "nothing received");
+			return p;
+		}
+
+		/// <summary>
+		/// Bytes received until they make up strExpected (packets may split or join).
+		/// </summary>
+		public string Text(int nLength)
+		{
+			while (m_Bytes.Count < nLength)
+				m_Bytes.AddRange(Next().Value);
+			string s = System.Text.Encoding.ASCII.GetString(m_Bytes.Take(nLength).ToArray());
+			m_Bytes.RemoveRange(0, nLength);
+			return s;
+		}
+
+		public bool Empty(int nWaitMs = 300)
+		{
+			Thread.Sleep(nWaitMs);
+			return m_Packets.Count == 0;
+		}
+	}
+
+	/// <summary>
+	/// Records errors as the program's error window does.
+	/// </summary>
+	public class Errors : IErrorDestination
+	{
+		public readonly BlockingCollection<string> Messages = new BlockingCollection<string>();
+
+		public void RaiseError(string strErrorMessage) => Messages.Add(strErrorMessage);
+		public void RaiseError(IDataEndPoint Context, string strErrorMessage) => Messages.Add(strErrorMessage);
+		public void RaiseException(IDataEndPoint Context, Exception ex) => Messages.Add(ex.Message);
+		public void RaiseException(Exception ex) => Messages.Add(ex.Message);
+
+		public string Next()
+		{
+			Assert.True(Messages.TryTake(out var s, 5000), "no error reported");
+			return s;
+		}
+	}
+}

@@ -78,7 +78,7 @@ namespace ZENVAREL.SerialEngine.UI
 					{
 						var pi = (RS232PortName)Items[nItem];
 					    // A null value selects the first entry of unknown type.
-					    if (value == null && pi.Type == RS232PortName.EPortType.ET_UNKNOWN ||
+					    if (value == null && pi.Type == RS232PortName.EPortType.None ||
 					        pi.Equals (value))
 					    {
 					        SelectedIndex = nItem; // perfect match.

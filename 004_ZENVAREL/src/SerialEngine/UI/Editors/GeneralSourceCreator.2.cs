@@ -21,7 +21,7 @@ namespace ZENVAREL.SerialEngine.UI.Editors
             m_fnCreator     = fnCreator;
         }
 
-        public override SerialSource Create(ISite Site)
+        public override SerialSource Create(SerialSourceManager ssm, ISite Site)
         {
             if (Site == null)
             {

@@ -60,7 +60,7 @@ namespace ZENVAREL.SerialEngine.UI.Editors
             return ssm;
         }
 
-        protected static Protocols.ProtocolManager GetGlobalProtocolManager(ISite Site)
+        protected static ProtocolManager GetGlobalProtocolManager(ISite Site)
         {
             if (Site == null)
             {
@@ -68,7 +68,7 @@ namespace ZENVAREL.SerialEngine.UI.Editors
             }
 
             // Same lookup pattern as GetSourceManager, applied to the protocol manager.
-            var pm = Site.GetService(typeof(Protocols.ProtocolManager)) as Protocols.ProtocolManager;
+            var pm = Site.GetService(typeof(ProtocolManager)) as ProtocolManager;
             if (pm == null)
             {
                 throw new SourceCreatorException("Missing protocol manager");

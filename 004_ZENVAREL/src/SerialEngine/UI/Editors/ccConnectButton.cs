@@ -189,7 +189,7 @@ namespace ZENVAREL.SerialEngine.UI.Editors
                         var logLevelManger = AppServices.GetRequiredService<ILogLevelManager>();
                         // Connect only when both the implementation check and IsEnabled pass.
                         // Otherwise the click does nothing.
-                        if (ImplementationCheck.IsMegunoLink(logLevelManger) && logLevelManger.IsEnabled())
+                        if (ImplementationCheck.IsGenuine(logLevelManger) && logLevelManger.IsEnabled())
                         {
                             await m_Source.ConnectAsync();
                         }

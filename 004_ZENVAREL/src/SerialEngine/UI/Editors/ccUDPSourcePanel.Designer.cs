@@ -1,5 +1,4 @@
 using System;
-using ServicesModel;
 using System.Windows.Forms;
 using System.Drawing;
 namespace ZENVAREL.SerialEngine.UI.Editors

@@ -1,5 +1,4 @@
 using System;
-using ServicesModel;
 using System.Windows.Forms;
 
 namespace ZENVAREL.SerialEngine.UI.Editors

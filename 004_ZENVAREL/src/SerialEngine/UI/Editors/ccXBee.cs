@@ -135,7 +135,7 @@ namespace ZENVAREL.SerialEngine.UI.Editors
         void Select (RS232PortName Item)
         {
             ccPort.SelectedPort = Item;
-            ccConnectButton1.CanConnect = (Item != null && Item.Type != eInterfaceType.unknown);
+            ccConnectButton1.CanConnect = (Item != null && Item.Type != RS232PortName.EPortType.None);
         }
         
         void Source_DisplayNameChanged(object sender, SerialSourceEventArgs e)

@@ -1,4 +1,3 @@
-using ServicesModel;
 using System.Collections.Generic;
 using System.Windows.Forms;
 

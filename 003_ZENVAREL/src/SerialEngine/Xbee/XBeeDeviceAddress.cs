@@ -75,7 +75,7 @@ namespace ZENVAREL.SerialEngine.Xbee
         #endregion GetBytes
 
         #region Properties
-        public int LowDWord { get { return Convert.ToInt32(m_Address & 0x7FFFFFFF); } }
+        public int LowDWord { get { return unchecked((int)(m_Address & 0xFFFFFFFF)); } }
         #endregion Properties
 
         #region Overrides

@@ -8,9 +8,9 @@ namespace ZENVAREL.SerialEngine.Xbee.Packets {
         }
 
         internal SerialNumber(byte[] abyLowPartPacketData) {
-            // Only the first four bytes are read, in the machine's byte order via BitConverter.
-            // Fewer than four bytes throws ArgumentException.
-            Value = System.BitConverter.ToUInt32(abyLowPartPacketData, 0);
+            // Only the first four bytes are read, most significant first as the radio sends them:
+            // 40 A1 B2 C3 gives 0x40A1B2C3. Fewer than four bytes throws ArgumentException.
+            Value = (uint)System.Net.IPAddress.NetworkToHostOrder(System.BitConverter.ToInt32(abyLowPartPacketData, 0));
         }
 
     }

@@ -5,6 +5,7 @@ using System.Linq;
 using ZENVAREL.Persistence;
 using ZENVAREL.Protocols;
 using ZENVAREL.SerialEngine;
+using ZENVAREL.SerialEngine.UI.Editors;
 using ZENVAREL.Services;
 
 namespace ZENVAREL.Shell
@@ -33,6 +34,12 @@ namespace ZENVAREL.Shell
             SourceManager = new SerialSourceManager(SourceFactory, Services);
             Services.AddService(typeof(SerialSourceManager), SourceManager);
             m_Components.Add(SourceManager);
+
+            // Sited in the same container, so editors find the source and protocol managers.
+            SourceEditorManager = new SourceEditorManager(PortManager, true, m_Components);
+
+            // The host's licence service is not here: its stand-in refuses.
+            Services.AddService(typeof(ILogLevelManager), new UnlicensedLogLevelManager());
         }
 
         public ServiceContainer Services { get; } = new ServiceContainer();
@@ -44,6 +51,8 @@ namespace ZENVAREL.Shell
         public SerialSourceFactory SourceFactory { get; }
 
         public SerialSourceManager SourceManager { get; }
+
+        public SourceEditorManager SourceEditorManager { get; }
 
         private IApplicationComponentPersistor Persistor => SourceManager;
 

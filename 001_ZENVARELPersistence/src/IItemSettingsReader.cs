@@ -13,6 +13,8 @@ namespace ZENVAREL.Persistence
 
 		Int32 GetOrDefault(String strName, Int32 nDefault);
 
+		UInt16 GetOrDefault(String strName, UInt16 uDefault);
+
 		TEnum GetOrDefault<TEnum>(String strName, TEnum Default) where TEnum : struct;
 
 		Boolean TryGet(String strName, ref String strValue);

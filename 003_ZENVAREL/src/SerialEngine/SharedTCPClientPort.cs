@@ -290,11 +290,14 @@ namespace ZENVAREL.SerialEngine
 						lock(m_oLock)
 							m_ActiveStream = ns; 
 
-						// A read of 0 bytes means the remote end closed; Client.Connected then
-						// turns false and the loop ends.
+						// A read of 0 bytes means the remote end closed; the loop ends and the
+						// finally block disconnects.
 						while(Client.Connected && !ctStop.IsCancellationRequested)
 						{
 							int nRead = await ns.ReadAsync(abyBuffer, 0, abyBuffer.Length);
+							if(nRead == 0)
+								break;
+
 							if(nRead > 0 && !ctStop.IsCancellationRequested)
 							{
 								// A fresh copy per read, since abyBuffer is reused; for example 10
@@ -311,6 +314,10 @@ namespace ZENVAREL.SerialEngine
 			{
 				/* This is a normal exception, we close the socket to unwind a
 				 * synchronous read operation. Ignore this */
+			}
+			catch(IOException) when(ctStop.IsCancellationRequested)
+			{
+				// Mono ends that read with an IOException instead; ignore it too.
 			}
 			catch(SocketException ex)
 			{

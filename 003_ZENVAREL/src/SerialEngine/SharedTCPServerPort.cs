@@ -447,6 +447,11 @@ namespace ZENVAREL.SerialEngine
                 // finally block still cleans up.
                 return;
             }
+            catch (System.IO.IOException) when (ctStop.IsCancellationRequested)
+            {
+                // Mono ends a read on a client closed on stop with an IOException instead.
+                return;
+            }
             catch (Exception ex)
             {
                 LogManager.GetCurrentClassLogger().Error(ex, "Error handling client");

@@ -131,7 +131,7 @@ namespace ZENVAREL.SerialEngine
         {
             // Load base
             base.Load(sr);
-            m_PortNumber = sr.ProjectSettings.GetOrDefault<ushort>("port-number", m_PortNumber);
+            m_PortNumber = sr.ProjectSettings.GetOrDefault("port-number", m_PortNumber);
 
             // A destination in user settings wins over the project one. If neither exists, the
             // destination becomes an empty RawIPAddress.

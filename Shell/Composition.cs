@@ -33,6 +33,14 @@ namespace ZENVAREL.Shell
             SourceManager = new SerialSourceManager(SourceFactory, Services);
             Services.AddService(typeof(SerialSourceManager), SourceManager);
             m_Components.Add(SourceManager);
+
+            // Only Windows has an arbiter; elsewhere Create gives none and the program goes on.
+            ConnectionArbiter = ExternalConnectionArbiter.Create(SourceManager);
+            if (ConnectionArbiter != null)
+            {
+                Services.AddService(typeof(IExternalConnectionArbiter), ConnectionArbiter);
+                m_Components.Add(ConnectionArbiter, ExternalConnectionArbiter.ComponentName);
+            }
         }
 
         public ServiceContainer Services { get; } = new ServiceContainer();
@@ -44,6 +52,8 @@ namespace ZENVAREL.Shell
         public SerialSourceFactory SourceFactory { get; }
 
         public SerialSourceManager SourceManager { get; }
+
+        public ExternalConnectionArbiter ConnectionArbiter { get; }
 
         private IApplicationComponentPersistor Persistor => SourceManager;
 

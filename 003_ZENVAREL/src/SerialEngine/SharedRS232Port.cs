@@ -512,7 +512,7 @@ namespace ZENVAREL.SerialEngine
             // The read buffer is shared, so only one read may be pending. The next read starts
             // only after ReadComplete has copied the data out.
             if (Port != null)
-                Port.BaseStream.BeginRead(m_abyReadBuffer, 0, m_abyReadBuffer.Length, ReadComplete, this);
+                Port.BaseStream.BeginRead(m_abyReadBuffer, 0, m_abyReadBuffer.Length, ReadComplete, Port.BaseStream);
         }
 
         /// <summary>
@@ -527,7 +527,10 @@ namespace ZENVAREL.SerialEngine
                 var source = GetPort();
                 if (source != null)
                 {
-                    var nReadBytes = source.BaseStream.EndRead(ar);
+                    // The read is ended on the stream it was begun on: after a disconnect and
+                    // connect the current port is another one, whose stream rejects this result.
+                    var stream = (Stream)ar.AsyncState;
+                    var nReadBytes = stream.EndRead(ar);
                     // A zero-byte read ends the loop without starting another read.
                     if (nReadBytes > 0)
                     {
@@ -539,8 +542,10 @@ namespace ZENVAREL.SerialEngine
                         // by processing also end the loop.
                         DispatchReceivedData(abyPayload);
 
-                        // Start reading again 
-                        StartReadingFromSerialPort(source);
+                        // Start reading again, unless the read was begun on a port closed since;
+                        // the current port has its own read pending.
+                        if (source.BaseStream == stream)
+                            StartReadingFromSerialPort(source);
                     }
                 }
             }

@@ -40,6 +40,14 @@ namespace ZENVAREL.Shell
 
             // The host's licence service is not here: its stand-in refuses.
             Services.AddService(typeof(ILogLevelManager), new UnlicensedLogLevelManager());
+
+            // Only Windows has an arbiter; elsewhere Create gives none and the program goes on.
+            ConnectionArbiter = ExternalConnectionArbiter.Create(SourceManager);
+            if (ConnectionArbiter != null)
+            {
+                Services.AddService(typeof(IExternalConnectionArbiter), ConnectionArbiter);
+                m_Components.Add(ConnectionArbiter, ExternalConnectionArbiter.ComponentName);
+            }
         }
 
         public ServiceContainer Services { get; } = new ServiceContainer();
@@ -53,6 +61,8 @@ namespace ZENVAREL.Shell
         public SerialSourceManager SourceManager { get; }
 
         public SourceEditorManager SourceEditorManager { get; }
+
+        public ExternalConnectionArbiter ConnectionArbiter { get; }
 
         private IApplicationComponentPersistor Persistor => SourceManager;
 

@@ -1,8 +1,11 @@
 using System;
 using System.ComponentModel;
 using System.ComponentModel.Design;
+using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using ZENVAREL.Persistence;
+using ZENVAREL.Project;
 using ZENVAREL.Protocols;
 using ZENVAREL.SerialEngine;
 using ZENVAREL.SerialEngine.UI.Editors;
@@ -14,7 +17,7 @@ namespace ZENVAREL.Shell
     /// The program's parts, joined: one service container behind AppServices and the components'
     /// sites, the port manager, the protocol manager and the source manager.
     /// </summary>
-    public sealed class Composition : IDisposable
+    public sealed class Composition : IDisposable, IProjectFile
     {
         private const string SourcesItemId = "sources";
         private readonly SitedComponents m_Components;
@@ -23,6 +26,7 @@ namespace ZENVAREL.Shell
         {
             AppServices.Services = Services;
             m_Components = new SitedComponents(Services);
+            Services.AddService(typeof(IProjectFile), this);
 
             PortManager = PortManager.Create();
             m_Components.Add(PortManager);
@@ -51,6 +55,18 @@ namespace ZENVAREL.Shell
         }
 
         public ServiceContainer Services { get; } = new ServiceContainer();
+
+        /// <summary>
+        /// The container that sites the program's components.
+        /// </summary>
+        public IContainer Components => m_Components;
+
+        /// <summary>
+        /// The open project file; null when the program runs without one.
+        /// </summary>
+        public string ProjectPath { get; set; }
+
+        public string ProjectFolder => ProjectPath == null ? null : Path.GetDirectoryName(Path.GetFullPath(ProjectPath));
 
         public PortManager PortManager { get; }
 
@@ -115,6 +131,27 @@ namespace ZENVAREL.Shell
             Settings.TryGet("auto-connect", ref AutoConnect);
             SourceManager.AutoConnectSourceIds = AutoConnect;
             Persistor.DoLoadComplete();
+        }
+
+        /// <summary>
+        /// Connects the sources listed for start-up; a failure is reported to the error
+        /// destinations and the others still connect.
+        /// </summary>
+        public Task ConnectStartupSources()
+        {
+            return Task.WhenAll(SourceManager.AutoConnectSourceIds.Select(async nId =>
+            {
+                if (!SourceManager.TryGetSource(nId, out var Source))
+                    return;
+                try
+                {
+                    await Source.ConnectAsync();
+                }
+                catch (Exception ex)
+                {
+                    ProtocolManager.GlobalDataHandlers.NotifyException(ex);
+                }
+            }));
         }
 
         public void Dispose()

@@ -1,0 +1,244 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Text;
+using System.Windows.Forms;
+using MLH.CoreInterface;
+using ZENVAREL.Persistence;
+using ZENVAREL.Protocols;
+using ZENVAREL.Protocols.DataInterface;
+using ZENVAREL.SerialEngine;
+using ZENVAREL.SerialEngine.Protocols;
+using ZENVAREL.SerialEngine.UI;
+using ZENVAREL.SerialEngine.UI.Editors;
+
+namespace ZENVAREL.Shell
+{
+    /// <summary>
+    /// The program's window: the serial toolbar, the Add, Source and Help menus, each source's
+    /// compact panel and editor, and a monitor of the chosen source. Source events arrive on other
+    /// threads; the window changes its controls on its own thread.
+    /// </summary>
+    public class MainWindow : Form, IBinaryDataReceived
+    {
+        private readonly Composition m_App;
+        private readonly RS232Connection m_SerialConnection;
+        private readonly SerialSourceProvider m_Monitor = new SerialSourceProvider();
+        private readonly Dictionary<SerialSource, Control[]> m_SourceControls = new Dictionary<SerialSource, Control[]>();
+        private TransmitQueueDestination m_TransmitQueue;
+        private IntPtr m_hPortNotifications;
+
+        private readonly ToolStripPortSelector tsPort = new ToolStripPortSelector();
+        private readonly ToolStripBaudRateSelector tsBaudRate = new ToolStripBaudRateSelector();
+        private readonly ToolStripButtonConnect tsConnect = new ToolStripButtonConnect();
+        private readonly ToolStripMenuItem mnuAdd = new ToolStripMenuItem("&Add");
+        private readonly ToolStripMenuItem mnuSource = new ToolStripMenuItem("&Source");
+        private readonly SplitContainer Split = new SplitContainer { Dock = DockStyle.Fill };
+        private readonly FlowLayoutPanel pnlSources = new FlowLayoutPanel { Dock = DockStyle.Fill, FlowDirection = FlowDirection.TopDown, WrapContents = false, AutoScroll = true };
+        private readonly Label lblMonitor = new Label { Dock = DockStyle.Top, Text = "Monitor: no source" };
+        private readonly TextBox txtReceived = new TextBox { Dock = DockStyle.Fill, Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Vertical, Name = "txtReceived" };
+        private readonly TextBox txtSend = new TextBox { Dock = DockStyle.Fill, Name = "txtSend" };
+        private readonly Button bttnSend = new Button { Dock = DockStyle.Right, Text = "Send", Name = "bttnSend" };
+
+        public MainWindow(Composition App)
+        {
+            m_App = App ?? throw new ArgumentNullException(nameof(App));
+            m_SerialConnection = new RS232Connection(App.Components);
+            Text = "ZENVAREL" + (App.ProjectPath == null ? "" : " - " + App.ProjectPath);
+            ClientSize = new Size(900, 560);
+
+            var mnuHelp = new ToolStripMenuItem("&Help");
+            mnuHelp.DropDownItems.Add("&License Agreement", null, (s, e) => frmLicense.ShowLicense(this));
+            var Menu = new MenuStrip { Items = { mnuAdd, mnuSource, mnuHelp } };
+            var Tools = new ToolStrip { Items = { tsPort, tsBaudRate, tsConnect } };
+            var pnlSend = new Panel { Dock = DockStyle.Bottom, Height = 24, Controls = { txtSend, bttnSend } };
+            Split.Panel1.Controls.Add(pnlSources);
+            Split.Panel2.Controls.AddRange(new Control[] { txtReceived, pnlSend, lblMonitor });
+            Controls.AddRange(new Control[] { Split, Tools, Menu });
+            MainMenuStrip = Menu;
+            AcceptButton = bttnSend;
+
+            m_App.ProtocolManager.GlobalDataHandlers.Register<IErrorDestination>(new SerialErrorDestination(this));
+            BuildAddMenu();
+            mnuSource.DropDownOpening += (s, e) => BuildSourceMenu();
+            tsPort.SelectedIndexChanged += (s, e) => GetSerialSource().PortName = tsPort.SelectedPort;
+            tsBaudRate.SelectedIndexChanged += (s, e) => GetSerialSource().BaudRate = tsBaudRate.SelectedBaudRate;
+            tsConnect.Click += tsConnect_Click;
+            m_SerialConnection.ConnectionStateChanged += (s, e) => OnUIThread(() => tsConnect.Checked = e.IsConnected);
+            m_Monitor.SourceChanged += Monitor_SourceChanged;
+            bttnSend.Click += bttnSend_Click;
+
+            m_App.SourceManager.NewSource += (s, e) => OnUIThread(() => AddSourceControls(e.Source));
+            m_App.SourceManager.RemovedSource += (s, e) => OnUIThread(() => RemoveSourceControls(e.Source));
+            foreach (var Source in m_App.SourceManager.SortedSources)
+                AddSourceControls(Source);
+        }
+
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            Split.SplitterDistance = 460;
+            if (m_App.ProjectPath != null)
+            {
+                using (var Store = new ProjectStore(m_App.ProjectPath))
+                    m_App.Load(Store);
+                m_Monitor.Source = m_App.SourceManager.DefaultSource;
+                m_App.ConnectStartupSources();
+            }
+        }
+
+        /// <summary>
+        /// Saves the sources into the project; those connected now connect at the next start.
+        /// </summary>
+        protected override void OnFormClosing(FormClosingEventArgs e)
+        {
+            base.OnFormClosing(e);
+            if (m_App.ProjectPath != null)
+            {
+                m_App.SourceManager.AutoConnectSourceIds = m_App.SourceManager.Sources.Where(x => x.IsConnected).Select(x => x.Id).ToList();
+                using (var Store = new ProjectStore(m_App.ProjectPath))
+                {
+                    m_App.Save(Store);
+                    Store.Commit();
+                }
+            }
+            m_App.PortManager.UnregisterNotifications(m_hPortNotifications);
+        }
+
+        protected override void OnHandleCreated(EventArgs e)
+        {
+            base.OnHandleCreated(e);
+            m_hPortNotifications = m_App.PortManager.RegisterNotifications(this);
+        }
+
+        protected override void WndProc(ref Message m)
+        {
+            m_App?.PortManager.FilterDeviceChangeNotifiedMessages(ref m);
+            base.WndProc(ref m);
+        }
+
+        private void OnUIThread(Action fnAction)
+        {
+            if (InvokeRequired)
+                BeginInvoke(fnAction);
+            else
+                fnAction();
+        }
+
+        private void BuildAddMenu()
+        {
+            foreach (var Creator in m_App.SourceEditorManager.GetCreatableSources().SelectMany(x => x.GetCreatableSourcesSnapshot()))
+                mnuAdd.DropDownItems.Add(Creator.Label, null, (s, e) => Creator.Create(m_App.SourceManager, m_App.SourceEditorManager.Site));
+        }
+
+        /// <summary>
+        /// One item per source; each of its choices makes the source the one the monitor shows.
+        /// </summary>
+        private void BuildSourceMenu()
+        {
+            // Items left to the finalizer would be disposed after the display has gone.
+            foreach (var Old in mnuSource.DropDownItems.Cast<ToolStripItem>().ToList())
+                Old.Dispose();
+            foreach (var Source in m_App.SourceManager.SortedSources)
+            {
+                var Item = new ToolStripSourceItem(Source, m_Monitor.Source);
+                EventHandler fnChoose = (s, e) => { m_Monitor.Source = Source; mnuSource.DropDown.Close(); };
+                Item.Click += fnChoose;
+                Item.ApplyAll += fnChoose;
+                Item.ApplyMatching += fnChoose;
+                mnuSource.DropDownItems.Add(Item);
+            }
+        }
+
+        private void AddSourceControls(SerialSource Source)
+        {
+            Control Panel;
+            if (Source is SharedRS232Port Serial)
+                Panel = new ccSerialSourcePanel(Serial);
+            else if (Source is SharedUDPPort Udp)
+                Panel = new ccUDPSourcePanel(Udp);
+            else
+                Panel = new ccGenericSourcePanel(Source);
+            var Editor = m_App.SourceEditorManager.CreateAdvancedPanelFor(Source).UI;
+            m_SourceControls[Source] = new[] { Panel, Editor };
+            pnlSources.Controls.AddRange(m_SourceControls[Source]);
+        }
+
+        private void RemoveSourceControls(SerialSource Source)
+        {
+            if (m_SourceControls.TryGetValue(Source, out var aControls))
+            {
+                m_SourceControls.Remove(Source);
+                foreach (var c in aControls)
+                {
+                    pnlSources.Controls.Remove(c);
+                    c.Dispose();
+                }
+            }
+            if (m_SerialConnection.Source == Source)
+                m_SerialConnection.SetSource(null);
+        }
+
+        /// <summary>
+        /// The serial source the toolbar sets: made through the manager when there is none.
+        /// </summary>
+        private SharedRS232Port GetSerialSource()
+        {
+            if (m_SerialConnection.Source == null)
+            {
+                var Source = m_App.SourceManager.Sources.FirstOrDefault(x => x.GetType() == typeof(SharedRS232Port)) as SharedRS232Port
+                    ?? m_App.SourceManager.CreateSource<SharedRS232Port>();
+                m_SerialConnection.SetSource(Source);
+                tsConnect.Checked = Source.IsConnected;
+            }
+            return (SharedRS232Port)m_SerialConnection.Source;
+        }
+
+        private async void tsConnect_Click(object sender, EventArgs e)
+        {
+            var Source = GetSerialSource();
+            Source.PortName = tsPort.SelectedPort;
+            Source.BaudRate = tsBaudRate.SelectedBaudRate;
+            try
+            {
+                if (Source.IsConnected)
+                    Source.Disconnect();
+                else
+                    await Source.ConnectAsync();
+            }
+            catch (Exception ex)
+            {
+                m_App.ProtocolManager.GlobalDataHandlers.NotifyException(ex);
+            }
+        }
+
+        private void Monitor_SourceChanged(object sender, SerialSourceEventArgs e)
+        {
+            foreach (var Source in m_App.SourceManager.Sources)
+                Source.DataDestinations.Remove<IBinaryDataReceived>(this);
+            m_TransmitQueue = null;
+            lblMonitor.Text = "Monitor: " + (e.Source?.DisplayName ?? "no source");
+            if (e.Source != null)
+            {
+                e.Source.DataDestinations.Register<IBinaryDataReceived>(this);
+                m_TransmitQueue = new TransmitQueueDestination(e.Source, e.Source.DefaultDataContext);
+            }
+        }
+
+        private void bttnSend_Click(object sender, EventArgs e)
+        {
+            m_TransmitQueue?.Queue(new ASCIIMessage(txtSend.Text, false, false, true));
+            txtSend.Clear();
+        }
+
+        /// <summary>
+        /// Data received from the monitored source.
+        /// </summary>
+        void IBinaryDataReceived.ProcessData(IDataContext Context, byte[] NewPacket)
+        {
+            string strText = Encoding.ASCII.GetString(NewPacket).Replace("\r\n", "\n").Replace("\n", Environment.NewLine);
+            OnUIThread(() => txtReceived.AppendText(strText));
+        }
+    }
+}

@@ -1,0 +1,78 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+using ZENVAREL.SerialEngine;
+using ZENVAREL.SerialEngine.UI;
+using ZENVAREL.SerialEngine.UI.Editors;
+using ZENVAREL.Shell;
+
+namespace ZENVAREL.Tests
+{
+	public class ShellTests
+	{
+		private static T Field<T>(object o, string strName) =>
+			(T)o.GetType().GetField(strName, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+
+		private static void WaitFor(Func<bool> fnDone)
+		{
+			for (int i = 0; i < 500 && !fnDone(); i++)
+			{
+				Application.DoEvents();
+				Thread.Sleep(10);
+			}
+			Assert.True(fnDone());
+		}
+
+		[Fact]
+		public void TheProgramAddsALoopbackEchoesALineAndBringsItBackConnected()
+		{
+			string strProject = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".zvp");
+			try
+			{
+				using (var App = new Composition { ProjectPath = strProject })
+				using (var Window = new MainWindow(App))
+				{
+					Window.Show();
+					var mnuAdd = Field<ToolStripMenuItem>(Window, "mnuAdd");
+					mnuAdd.DropDownItems.Cast<ToolStripItem>().Single(x => x.Text == "Loopback").PerformClick();
+					var Source = App.SourceManager.Sources.OfType<LoopbackSource>().Single();
+
+					// Connect from its compact panel.
+					var Panel = Field<FlowLayoutPanel>(Window, "pnlSources").Controls.OfType<ccGenericSourcePanel>().Single();
+					var chkConnect = Field<CheckBox>(Panel, "chkConnect");
+					typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(chkConnect, new object[] { EventArgs.Empty });
+					WaitFor(() => Source.IsConnected);
+
+					// Choose it in the Source menu, then send a line from the monitor.
+					var mnuSource = Field<ToolStripMenuItem>(Window, "mnuSource");
+					mnuSource.ShowDropDown();
+					mnuSource.DropDownItems.OfType<ToolStripSourceItem>().Single().PerformClick();
+					Field<TextBox>(Window, "txtSend").Text = "ping";
+					Field<Button>(Window, "bttnSend").PerformClick();
+					var txtReceived = Field<TextBox>(Window, "txtReceived");
+					WaitFor(() => txtReceived.Text.Contains("ping"));
+					Window.Close();
+				}
+
+				using (var App = new Composition { ProjectPath = strProject })
+				using (var Window = new MainWindow(App))
+				{
+					Window.Show();
+					var Source = App.SourceManager.Sources.OfType<LoopbackSource>().Single();
+					WaitFor(() => Source.IsConnected);
+					Assert.Equal(Source, App.SourceManager.DefaultSource);
+					Assert.Single(Field<FlowLayoutPanel>(Window, "pnlSources").Controls.OfType<ccLoopback>());
+					Window.Close();
+				}
+			}
+			finally
+			{
+				File.Delete(strProject);
+			}
+		}
+	}
+}

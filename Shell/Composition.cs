@@ -41,6 +41,9 @@ namespace ZENVAREL.Shell
             // The host's licence service is not here: its stand-in refuses.
             Services.AddService(typeof(ILogLevelManager), new UnlicensedLogLevelManager());
 
+            // The network's mDNS browser is not here: its stand-in reads the services from a file.
+            Services.AddService(typeof(IMDNSService), new FileMDNSService());
+
             // Only Windows has an arbiter; elsewhere Create gives none and the program goes on.
             ConnectionArbiter = ExternalConnectionArbiter.Create(SourceManager);
             if (ConnectionArbiter != null)

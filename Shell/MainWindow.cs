@@ -27,6 +27,8 @@ namespace ZENVAREL.Shell
         private readonly SerialSourceProvider m_Monitor = new SerialSourceProvider();
         private readonly Dictionary<SerialSource, Control[]> m_SourceControls = new Dictionary<SerialSource, Control[]>();
         private TransmitQueueDestination m_TransmitQueue;
+        private IDataContext m_QueueContext;
+        private IDataContext m_LastReceivedContext;
         private IntPtr m_hPortNotifications;
 
         private readonly ToolStripPortSelector tsPort = new ToolStripPortSelector();
@@ -217,18 +219,27 @@ namespace ZENVAREL.Shell
         {
             foreach (var Source in m_App.SourceManager.Sources)
                 Source.DataDestinations.Remove<IBinaryDataReceived>(this);
-            m_TransmitQueue = null;
+            m_QueueContext = m_LastReceivedContext = null;
             lblMonitor.Text = "Monitor: " + (e.Source?.DisplayName ?? "no source");
-            if (e.Source != null)
-            {
-                e.Source.DataDestinations.Register<IBinaryDataReceived>(this);
-                m_TransmitQueue = new TransmitQueueDestination(e.Source, e.Source.DefaultDataContext);
-            }
+            e.Source?.DataDestinations.Register<IBinaryDataReceived>(this);
         }
 
+        /// <summary>
+        /// Sends to the source's default destination; a source without one, such as a TCP server,
+        /// answers the sender of the last data received.
+        /// </summary>
         private void bttnSend_Click(object sender, EventArgs e)
         {
-            m_TransmitQueue?.Queue(new ASCIIMessage(txtSend.Text, false, false, true));
+            var Source = m_Monitor.Source;
+            var Context = Source?.DefaultDataContext ?? m_LastReceivedContext;
+            if (Context == null)
+                return;
+            if (m_QueueContext != Context)
+            {
+                m_TransmitQueue = new TransmitQueueDestination(Source, Context);
+                m_QueueContext = Context;
+            }
+            m_TransmitQueue.Queue(new ASCIIMessage(txtSend.Text, false, false, true));
             txtSend.Clear();
         }
 
@@ -238,7 +249,11 @@ namespace ZENVAREL.Shell
         void IBinaryDataReceived.ProcessData(IDataContext Context, byte[] NewPacket)
         {
             string strText = Encoding.ASCII.GetString(NewPacket).Replace("\r\n", "\n").Replace("\n", Environment.NewLine);
-            OnUIThread(() => txtReceived.AppendText(strText));
+            OnUIThread(() =>
+            {
+                m_LastReceivedContext = Context;
+                txtReceived.AppendText(strText);
+            });
         }
     }
 }

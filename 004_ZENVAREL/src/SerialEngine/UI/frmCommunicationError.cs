@@ -33,6 +33,15 @@ namespace ZENVAREL.SerialEngine.UI
 			lstErrors.TopIndex = lstErrors.Items.Count - 1;
 		}
 
+		/// <summary>
+		/// The error destination shows the window for every error; .NET refuses Show on a visible form.
+		/// </summary>
+		public new void Show(IWin32Window Owner)
+		{
+			if (!Visible)
+				base.Show(Owner);
+		}
+
 		protected override void OnFormClosing(FormClosingEventArgs e)
 		{
 			if (e.CloseReason == CloseReason.UserClosing)

@@ -46,7 +46,7 @@ namespace ZENVAREL.SerialEngine.UI.Editors
 
         void Source_DisplayNameChanged(object sender, DisplayNameChangedEventArgs e)
         {
-            lblSourceName.Text = e.NewDisplayName;
+            lblSourceName.Text = m_Source.DisplayName;
         }
 
         void Source_ConnectionStateChanged(object sender, ConnectionStateChanged e)

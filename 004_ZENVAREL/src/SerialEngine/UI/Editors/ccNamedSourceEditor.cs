@@ -13,8 +13,8 @@ namespace ZENVAREL.SerialEngine.UI.Editors
     {
         protected const int Row2 = 35;
         private readonly SerialSource m_Source;
-        protected readonly TextBox txtName = new TextBox { Location = new Point(3, 7), Size = new Size(250, 20), Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right, TabIndex = 0 };
-        protected readonly ccConnectButton ccConnectButton1 = new ccConnectButton { Location = new Point(259, 5), Anchor = AnchorStyles.Top | AnchorStyles.Right };
+        protected readonly TextBox txtName = new TextBox { Location = new Point(3, 7), Size = new Size(280, 20), Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right, TabIndex = 0 };
+        protected readonly ccConnectButton ccConnectButton1 = new ccConnectButton { Location = new Point(329, 5), Anchor = AnchorStyles.Top | AnchorStyles.Right };
         private readonly Button bttnRemove = new Button { Location = new Point(408, 5), Size = new Size(23, 23), Anchor = AnchorStyles.Top | AnchorStyles.Right, Image = Properties.Resources.Remove, Name = "bttnRemove" };
 
         protected ccNamedSourceEditor(SerialSourceManager SourceManager, SerialSource Source)

@@ -65,7 +65,7 @@ namespace ZENVAREL.SerialEngine.UI.Editors
         {
             try
             {
-                if (int.TryParse(strRate, out var nRate) && nRate > 0)
+                if (int.TryParse(strRate, out var nRate) && nRate > 0 && nRate != m_Source.BaudRate)
                 {
                     m_Source.BaudRate = nRate;
                     RaiseSourceModified();

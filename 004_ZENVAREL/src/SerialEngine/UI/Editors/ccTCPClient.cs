@@ -18,8 +18,8 @@ namespace ZENVAREL.SerialEngine.UI.Editors
             : base(SourceManager, Source)
         {
             m_Source = Source;
-            ccDestination.Selector = cbAddressType;
             ccDestination.AvailableAddressTypes = EndPointAddressTypes.All;
+            ccDestination.Selector = cbAddressType;
             Controls.AddRange(new Control[] { cbAddressType, ccDestination });
             ccDestination.Edit(Source.Destination);
             UpdateState(Source.IsConnected);

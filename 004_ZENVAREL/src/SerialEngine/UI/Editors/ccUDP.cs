@@ -19,8 +19,8 @@ namespace ZENVAREL.SerialEngine.UI.Editors
             : base(SourceManager, Source)
         {
             m_Source = Source;
-            ccDestination.Selector = cbAddressType;
             ccDestination.AvailableAddressTypes = EndPointAddressTypes.All;
+            ccDestination.Selector = cbAddressType;
             ccDestination.EnableIPBroadcaseButton = true;
             Controls.Add(new Label { Text = "Port", Location = new Point(3, Row2 + 3), AutoSize = true });
             Controls.AddRange(new Control[] { numPort, cbAddressType, ccDestination });

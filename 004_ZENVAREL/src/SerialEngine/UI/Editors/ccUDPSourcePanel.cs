@@ -69,7 +69,7 @@ namespace ZENVAREL.SerialEngine.UI.Editors
         //----------------------------------------------------------------------------
         private void Source_DisplayNameChanged(object sender, DisplayNameChangedEventArgs e)
         {
-            lblSourceName.Text = e.NewDisplayName;
+            lblSourceName.Text = m_Source.DisplayName;
         }
 
         private void Source_ConnectionStateChanged(object sender, ConnectionStateChanged e)

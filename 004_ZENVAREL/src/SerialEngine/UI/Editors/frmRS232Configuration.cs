@@ -40,7 +40,7 @@ namespace ZENVAREL.SerialEngine.UI.Editors
 			Add(Layout, "Handshaking", cbHandshake);
 			Add(Layout, "", chkDTR);
 			Add(Layout, "", chkRTS);
-			Add(Layout, "", new FlowLayoutPanel { AutoSize = true, Controls = { bttnOK, bttnCancel } });
+			Add(Layout, "", new FlowLayoutPanel { AutoSize = true, WrapContents = false, Controls = { bttnOK, bttnCancel } });
 			Controls.Add(Layout);
 
 			cbBaudRate.Items.AddRange(Properties.Settings.Default.RS232BaudRates.Cast<string>().ToArray());

@@ -63,9 +63,10 @@ namespace ZENVAREL.Shell
 
             m_App.ProtocolManager.GlobalDataHandlers.Register<IErrorDestination>(new SerialErrorDestination(this));
             BuildAddMenu();
+            mnuAdd.DropDownOpening += (s, e) => BuildAddMenu();
             mnuSource.DropDownOpening += (s, e) => BuildSourceMenu();
-            tsPort.SelectedIndexChanged += (s, e) => GetSerialSource().PortName = tsPort.SelectedPort;
-            tsBaudRate.SelectedIndexChanged += (s, e) => GetSerialSource().BaudRate = tsBaudRate.SelectedBaudRate;
+            tsPort.SelectedIndexChanged += (s, e) => { if (m_SerialConnection.Source is SharedRS232Port Serial) Serial.PortName = tsPort.SelectedPort; };
+            tsBaudRate.SelectedIndexChanged += (s, e) => { if (m_SerialConnection.Source is SharedRS232Port Serial) Serial.BaudRate = tsBaudRate.SelectedBaudRate; };
             tsConnect.Click += tsConnect_Click;
             m_SerialConnection.ConnectionStateChanged += (s, e) => OnUIThread(() => tsConnect.Checked = e.IsConnected);
             m_Monitor.SourceChanged += Monitor_SourceChanged;
@@ -128,8 +129,12 @@ namespace ZENVAREL.Shell
                 fnAction();
         }
 
+        /// <summary>
+        /// Rebuilt when opened, so that a port plugged in since is offered.
+        /// </summary>
         private void BuildAddMenu()
         {
+            DisposeItems(mnuAdd);
             foreach (var Creator in m_App.SourceEditorManager.GetCreatableSources().SelectMany(x => x.GetCreatableSourcesSnapshot()))
                 mnuAdd.DropDownItems.Add(Creator.Label, null, (s, e) => Creator.Create(m_App.SourceManager, m_App.SourceEditorManager.Site));
         }
@@ -139,9 +144,7 @@ namespace ZENVAREL.Shell
         /// </summary>
         private void BuildSourceMenu()
         {
-            // Items left to the finalizer would be disposed after the display has gone.
-            foreach (var Old in mnuSource.DropDownItems.Cast<ToolStripItem>().ToList())
-                Old.Dispose();
+            DisposeItems(mnuSource);
             foreach (var Source in m_App.SourceManager.SortedSources)
             {
                 var Item = new ToolStripSourceItem(Source, m_Monitor.Source);
@@ -151,6 +154,15 @@ namespace ZENVAREL.Shell
                 Item.ApplyMatching += fnChoose;
                 mnuSource.DropDownItems.Add(Item);
             }
+        }
+
+        /// <summary>
+        /// Items left to the finalizer would be disposed after the display has gone (Mono).
+        /// </summary>
+        private static void DisposeItems(ToolStripMenuItem Menu)
+        {
+            foreach (var Old in Menu.DropDownItems.Cast<ToolStripItem>().ToList())
+                Old.Dispose();
         }
 
         private void AddSourceControls(SerialSource Source)
@@ -183,7 +195,8 @@ namespace ZENVAREL.Shell
         }
 
         /// <summary>
-        /// The serial source the toolbar sets: made through the manager when there is none.
+        /// The serial source the toolbar sets: made through the manager when there is none, at the
+        /// first connect.
         /// </summary>
         private SharedRS232Port GetSerialSource()
         {

@@ -17,6 +17,9 @@ namespace ZENVAREL.Shell
             {
                 Application.Run(new MainWindow(App));
             }
+            // Controls left to the finalizer must go while the display is still open (Mono).
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
         }
     }
 }

@@ -17,6 +17,13 @@ namespace ZENVAREL.SerialEngine.UI.Editors
             {
                 components.Dispose();
             }
+            if (disposing)
+            {
+                // Only the shown editor is a child control; the others are disposed here.
+                m_DNSControl.Dispose();
+                m_MDNSControl.Dispose();
+                m_IPControl.Dispose();
+            }
             base.Dispose(disposing);
         }
 

@@ -107,6 +107,7 @@ namespace ZENVAREL.Shell
                 }
             }
             m_App.PortManager.UnregisterNotifications(m_hPortNotifications);
+            DisposeItems(mnuSource);
         }
 
         protected override void OnHandleCreated(EventArgs e)

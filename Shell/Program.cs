@@ -17,9 +17,6 @@ namespace ZENVAREL.Shell
             {
                 Application.Run(new MainWindow(App));
             }
-            // Controls left to the finalizer must go while the display is still open (Mono).
-            GC.Collect();
-            GC.WaitForPendingFinalizers();
         }
     }
 }

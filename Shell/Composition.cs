@@ -69,7 +69,10 @@ namespace ZENVAREL.Shell
         /// </summary>
         public string ProjectPath { get; set; }
 
-        public string ProjectFolder => ProjectPath == null ? null : Path.GetDirectoryName(Path.GetFullPath(ProjectPath));
+        /// <summary>
+        /// The project file's folder; the working folder when there is no project.
+        /// </summary>
+        public string ProjectFolder => ProjectPath == null ? Directory.GetCurrentDirectory() : Path.GetDirectoryName(Path.GetFullPath(ProjectPath));
 
         public PortManager PortManager { get; }
 

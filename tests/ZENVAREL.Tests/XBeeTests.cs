@@ -25,7 +25,7 @@ namespace ZENVAREL.Tests
 		private static readonly XBeeDeviceAddress HighNode = new XBeeDeviceAddress(0x0013A200C0A1B2C3UL);
 
 		private readonly Composition m_App = new Composition();
-		private readonly Process m_Socat;
+		private readonly PtyPair m_Pair = new PtyPair();
 		private readonly FileStream m_PeerIn, m_PeerOut;
 		private readonly BlockingCollection<byte> m_FromSource = new BlockingCollection<byte>();
 		private readonly BlockingCollection<XBeeDevice> m_NewDevices = new BlockingCollection<XBeeDevice>();
@@ -34,23 +34,14 @@ namespace ZENVAREL.Tests
 
 		public XBeeTests()
 		{
-			string strId = Process.GetCurrentProcess().Id.ToString();
-			string strPort = "/dev/ttyUSB_xb" + strId, strPeer = "/tmp/xbpeer" + strId;
-			File.Delete(strPort);
-			File.Delete(strPeer);
-			m_Socat = Process.Start(new ProcessStartInfo("socat", $"-d -d pty,raw,echo=0,link={strPort} pty,raw,echo=0,link={strPeer}")
-				{ UseShellExecute = false, RedirectStandardError = true });
-			m_Socat.BeginErrorReadLine();
 			try
 			{
-				for (int i = 0; i < 100 && !(File.Exists(strPort) && File.Exists(strPeer)); i++)
-					Thread.Sleep(50);
-				m_PeerIn = new FileStream(strPeer, FileMode.Open, FileAccess.Read, FileShare.ReadWrite, 1);
-				m_PeerOut = new FileStream(strPeer, FileMode.Open, FileAccess.Write, FileShare.ReadWrite, 1);
+				m_PeerIn = new FileStream(m_Pair.PeerName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite, 1);
+				m_PeerOut = new FileStream(m_Pair.PeerName, FileMode.Open, FileAccess.Write, FileShare.ReadWrite, 1);
 				new Thread(ReadPeer) { IsBackground = true }.Start();
 
 				m_Source = m_App.SourceManager.CreateSource<SharedXbeePort>();
-				m_Source.PortName = new RS232PortName(strPort);
+				m_Source.PortName = new RS232PortName(m_Pair.PortName);
 				m_Source.BaudRate = 9600;
 				m_Source.ConnectAsync().Wait();
 				m_XBee = (IXBeeProtocolHandler)m_Source.Services.GetService(typeof(IXBeeProtocolHandler));
@@ -66,12 +57,9 @@ namespace ZENVAREL.Tests
 		public void Dispose()
 		{
 			m_App.Dispose();
-			// Stopped with SIGTERM, so socat removes its links.
-			Process.Start("kill", "-TERM " + m_Socat.Id).WaitForExit();
-			m_Socat.WaitForExit();
-			m_Socat.Dispose();
 			m_PeerIn?.Dispose();
 			m_PeerOut?.Dispose();
+			m_Pair.Dispose();
 		}
 
 		[Fact]

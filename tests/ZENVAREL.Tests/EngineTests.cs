@@ -144,42 +144,24 @@ namespace ZENVAREL.Tests
 		[Fact]
 		public void SavedSourcesLoadBackWithIdNameOrderAndDefault()
 		{
-			string strFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".zvp");
-			int nLoopbackId, nMergedId;
-			try
-			{
-				var Loopback = m_App.SourceManager.CreateSource<LoopbackSource>();
-				Loopback.DisplayName = "Echo";
-				var Merged = m_App.SourceManager.CreateSource<SharedMergedSource>();
-				Merged.ChangeSources(new[] { Loopback });
-				m_App.SourceManager.ReorderSources(new List<SerialSource> { Merged, Loopback });
-				m_App.SourceManager.DefaultSource = Merged;
-				m_App.SourceManager.AutoConnectSourceIds = new[] { Loopback.Id };
-				nLoopbackId = Loopback.Id;
-				nMergedId = Merged.Id;
-				using (var Store = new ProjectStore(strFile))
-				{
-					m_App.Save(Store);
-					Store.Commit();
-				}
+			var Loopback = m_App.SourceManager.CreateSource<LoopbackSource>();
+			Loopback.DisplayName = "Echo";
+			var Merged = m_App.SourceManager.CreateSource<SharedMergedSource>();
+			Merged.ChangeSources(new[] { Loopback });
+			m_App.SourceManager.ReorderSources(new List<SerialSource> { Merged, Loopback });
+			m_App.SourceManager.DefaultSource = Merged;
+			m_App.SourceManager.AutoConnectSourceIds = new[] { Loopback.Id };
 
-				using (var Other = new Composition())
-				using (var Store = new ProjectStore(strFile))
-				{
-					Other.Load(Store);
-					Assert.True(Other.SourceManager.TryGetSource(nLoopbackId, out var Echo));
-					Assert.Equal("Echo", Echo.DisplayName);
-					Assert.True(Other.SourceManager.TryGetSource(nMergedId, out var MergedBack));
-					Assert.Equal(new SerialSource[] { MergedBack, Echo }, Other.SourceManager.SortedSources.ToArray());
-					Assert.Same(MergedBack, Other.SourceManager.DefaultSource);
-					Assert.Equal(new[] { nLoopbackId }, Other.SourceManager.AutoConnectSourceIds);
-					Assert.True(((SharedMergedSource)MergedBack).Includes(Echo));
-				}
-			}
-			finally
+			Restart.SaveAndLoad(m_App, Other =>
 			{
-				File.Delete(strFile);
-			}
+				Assert.True(Other.SourceManager.TryGetSource(Loopback.Id, out var Echo));
+				Assert.Equal("Echo", Echo.DisplayName);
+				Assert.True(Other.SourceManager.TryGetSource(Merged.Id, out var MergedBack));
+				Assert.Equal(new SerialSource[] { MergedBack, Echo }, Other.SourceManager.SortedSources.ToArray());
+				Assert.Same(MergedBack, Other.SourceManager.DefaultSource);
+				Assert.Equal(new[] { Loopback.Id }, Other.SourceManager.AutoConnectSourceIds);
+				Assert.True(((SharedMergedSource)MergedBack).Includes(Echo));
+			});
 		}
 
 		[Fact]
@@ -204,13 +186,13 @@ namespace ZENVAREL.Tests
 			public void Message(string strText) => m_Messages.Add(strText);
 		}
 
-		[MessageDecoder(Id, "Braces")]
+		[MessageDecoder(DecoderId, "Braces")]
 		public class BracesDecoder : MessageDecoder
 		{
-			public const string Id = "Test.Braces";
+			public const string DecoderId = "Test.Braces";
 			private readonly DelimitedMessageExtractor m_Extractor = new DelimitedMessageExtractor(false);
 
-			public BracesDecoder(IDataContext Context, IMessageDispatcher Dispatcher) : base(Id, Context, Dispatcher)
+			public BracesDecoder(IDataContext Context, IMessageDispatcher Dispatcher) : base(DecoderId, Context, Dispatcher)
 			{
 				m_Extractor.DispatchPacket += Packet =>
 				{
@@ -230,7 +212,7 @@ namespace ZENVAREL.Tests
 			public string Id => "Braces";
 			public bool IsCompabible(SerialSource ss) => true;
 			public void InstallGlobalConfiguration(ProtocolManager pm) { }
-			public IEnumerable<string> GetRequiredMessageDecoders(SerialSource ss) => new[] { BracesDecoder.Id };
+			public IEnumerable<string> GetRequiredMessageDecoders(SerialSource ss) => new[] { BracesDecoder.DecoderId };
 			public void InstallSourceDestinations(SerialSource ss, DataDestinationManager Destinations, IServiceContainer SourceServices) { }
 			public void InstallEndPointDestinations(SerialSource ss, IDataContext dc, DataDestinationManager Destinations) { }
 			public void UninstallEndPointDestinations(SerialSource ss, IDataContext dc, DataDestinationManager Destinations) { }

@@ -255,51 +255,36 @@ namespace ZENVAREL.Tests
 		[Fact]
 		public void NetworkSourcesLoadBackWithPortDestinationAndName()
 		{
-			string strFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".zvp");
-			try
-			{
-				var Client = m_App.SourceManager.CreateSource<SharedTCPClientPort>();
-				Client.DisplayName = "Client";
-				Client.Destination = new DNSAddress("localhost", 5001);
-				var Server = m_App.SourceManager.CreateSource<SharedTCPServerPort>();
-				Server.DisplayName = "Server";
-				Server.PortNumber = 5002;
-				var Udp = m_App.SourceManager.CreateSource<SharedUDPPort>();
-				Udp.DisplayName = "Udp";
-				Udp.PortNumber = 5003;
-				Udp.DefaultDestination = RawIPAddress.LocalHost(5004);
-				var Merged = m_App.SourceManager.CreateSource<SharedMergedSource>();
-				Merged.DisplayName = "Both";
-				Merged.ChangeSources(new SerialSource[] { Client, Udp });
-				using (var Store = new ProjectStore(strFile))
-				{
-					m_App.Save(Store);
-					Store.Commit();
-				}
+			var Client = m_App.SourceManager.CreateSource<SharedTCPClientPort>();
+			Client.DisplayName = "Client";
+			Client.Destination = new DNSAddress("localhost", 5001);
+			var Server = m_App.SourceManager.CreateSource<SharedTCPServerPort>();
+			Server.DisplayName = "Server";
+			Server.PortNumber = 5002;
+			var Udp = m_App.SourceManager.CreateSource<SharedUDPPort>();
+			Udp.DisplayName = "Udp";
+			Udp.PortNumber = 5003;
+			Udp.DefaultDestination = RawIPAddress.LocalHost(5004);
+			var Merged = m_App.SourceManager.CreateSource<SharedMergedSource>();
+			Merged.DisplayName = "Both";
+			Merged.ChangeSources(new SerialSource[] { Client, Udp });
 
-				using (var Other = new Composition())
-				using (var Store = new ProjectStore(strFile))
-				{
-					Other.Load(Store);
-					T Back<T>(SerialSource s) where T : SerialSource
-					{
-						Assert.True(Other.SourceManager.TryGetSource(s.Id, out var b));
-						Assert.Equal(s.DisplayName, b.DisplayName);
-						return Assert.IsType<T>(b);
-					}
-					Assert.Equal(new DNSAddress("localhost", 5001), Back<SharedTCPClientPort>(Client).Destination);
-					Assert.Equal(5002, Back<SharedTCPServerPort>(Server).PortNumber);
-					var UdpBack = Back<SharedUDPPort>(Udp);
-					Assert.Equal(5003, UdpBack.PortNumber);
-					Assert.Equal(RawIPAddress.LocalHost(5004), UdpBack.DefaultDestination);
-					var MergedBack = Back<SharedMergedSource>(Merged);
-					Assert.True(MergedBack.Includes(Back<SharedTCPClientPort>(Client)) && MergedBack.Includes(UdpBack));
-				}
-			}
-			finally
+			Restart.SaveAndLoad(m_App, Other =>
 			{
-				File.Delete(strFile);
-			}
+				T Back<T>(SerialSource s) where T : SerialSource
+				{
+					Assert.True(Other.SourceManager.TryGetSource(s.Id, out var b));
+					Assert.Equal(s.DisplayName, b.DisplayName);
+					return Assert.IsType<T>(b);
+				}
+				Assert.Equal(new DNSAddress("localhost", 5001), Back<SharedTCPClientPort>(Client).Destination);
+				Assert.Equal(5002, Back<SharedTCPServerPort>(Server).PortNumber);
+				var UdpBack = Back<SharedUDPPort>(Udp);
+				Assert.Equal(5003, UdpBack.PortNumber);
+				Assert.Equal(RawIPAddress.LocalHost(5004), UdpBack.DefaultDestination);
+				var MergedBack = Back<SharedMergedSource>(Merged);
+				Assert.True(MergedBack.Includes(Back<SharedTCPClientPort>(Client)) && MergedBack.Includes(UdpBack));
+			});
 		}
 	}
 }

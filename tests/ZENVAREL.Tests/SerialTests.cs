@@ -170,40 +170,25 @@ namespace ZENVAREL.Tests
 		[Fact]
 		public void ASavedSerialSourceLoadsBackWithPortBaudRateAndConfiguration()
 		{
-			string strFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".zvp");
-			try
+			using (var Pair = new PtyPair())
 			{
-				using (var Pair = new PtyPair())
-				{
-					var Source = m_App.SourceManager.CreateSource<SharedRS232Port>();
-					Source.PortName = new RS232PortName(Pair.PortName);
-					Source.Configuration = new RS232PortConfiguration { BaudRate = 115200, DataBits = 7, Parity = Parity.Even, StopBits = StopBits.Two, Handshaking = Handshake.XOnXOff, DisableDTR = true };
-					using (var Store = new ProjectStore(strFile))
-					{
-						m_App.Save(Store);
-						Store.Commit();
-					}
+				var Source = m_App.SourceManager.CreateSource<SharedRS232Port>();
+				Source.PortName = new RS232PortName(Pair.PortName);
+				Source.Configuration = new RS232PortConfiguration { BaudRate = 115200, DataBits = 7, Parity = Parity.Even, StopBits = StopBits.Two, Handshaking = Handshake.XOnXOff, DisableDTR = true };
 
-					using (var Other = new Composition())
-					using (var Store = new ProjectStore(strFile))
-					{
-						Other.Load(Store);
-						Assert.True(Other.SourceManager.TryGetSource(Source.Id, out var Back));
-						var Loaded = Assert.IsType<SharedRS232Port>(Back);
-						Assert.True(Loaded.PortName.Equals(Source.PortName));
-						Assert.Equal(115200, Loaded.BaudRate);
-						var Config = Loaded.Configuration;
-						Assert.Equal(new object[] { 7, Parity.Even, StopBits.Two, Handshake.XOnXOff, true, false },
-							new object[] { Config.DataBits, Config.Parity, Config.StopBits, Config.Handshaking, Config.DisableDTR, Config.DisableRTS });
-						Loaded.ConnectAsync().Wait();
-						Assert.True(Loaded.IsConnected);
-						Loaded.Disconnect();
-					}
-				}
-			}
-			finally
-			{
-				File.Delete(strFile);
+				Restart.SaveAndLoad(m_App, Other =>
+				{
+					Assert.True(Other.SourceManager.TryGetSource(Source.Id, out var Back));
+					var Loaded = Assert.IsType<SharedRS232Port>(Back);
+					Assert.True(Loaded.PortName.Equals(Source.PortName));
+					Assert.Equal(115200, Loaded.BaudRate);
+					var Config = Loaded.Configuration;
+					Assert.Equal(new object[] { 7, Parity.Even, StopBits.Two, Handshake.XOnXOff, true, false },
+						new object[] { Config.DataBits, Config.Parity, Config.StopBits, Config.Handshaking, Config.DisableDTR, Config.DisableRTS });
+					Loaded.ConnectAsync().Wait();
+					Assert.True(Loaded.IsConnected);
+					Loaded.Disconnect();
+				});
 			}
 		}
 	}

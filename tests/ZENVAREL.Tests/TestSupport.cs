@@ -1,12 +1,15 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using Xunit;
 using ZENVAREL.Protocols;
 using ZENVAREL.Protocols.DataInterface;
+using ZENVAREL.Persistence;
 using ZENVAREL.SerialEngine;
+using ZENVAREL.Shell;
 
 // Tests share AppServices, which the program holds once.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -77,6 +80,37 @@ namespace ZENVAREL.Tests
 		{
 			Assert.True(Messages.TryTake(out var s, 5000), "no error reported");
 			return s;
+		}
+	}
+
+	public static class Restart
+	{
+		/// <summary>
+		/// Saves the program's sources into a new project file and loads them into a second
+		/// program, as closing and starting again does; fnCheck looks at the second one.
+		/// </summary>
+		public static void SaveAndLoad(Composition App, Action<Composition> fnCheck)
+		{
+			string strFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".zvp");
+			try
+			{
+				using (var Store = new ProjectStore(strFile))
+				{
+					App.Save(Store);
+					Store.Commit();
+				}
+
+				using (var Other = new Composition())
+				using (var Store = new ProjectStore(strFile))
+				{
+					Other.Load(Store);
+					fnCheck(Other);
+				}
+			}
+			finally
+			{
+				File.Delete(strFile);
+			}
 		}
 	}
 }

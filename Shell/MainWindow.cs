@@ -30,6 +30,7 @@ namespace ZENVAREL.Shell
         private IDataContext m_QueueContext;
         private IDataContext m_LastReceivedContext;
         private IntPtr m_hPortNotifications;
+        private bool m_bShowingSerialSource;
 
         private readonly ToolStripPortSelector tsPort = new ToolStripPortSelector();
         private readonly ToolStripBaudRateSelector tsBaudRate = new ToolStripBaudRateSelector();
@@ -65,30 +66,36 @@ namespace ZENVAREL.Shell
             BuildAddMenu();
             mnuAdd.DropDownOpening += (s, e) => BuildAddMenu();
             mnuSource.DropDownOpening += (s, e) => BuildSourceMenu();
-            tsPort.SelectedIndexChanged += (s, e) => { if (m_SerialConnection.Source is SharedRS232Port Serial) Serial.PortName = tsPort.SelectedPort; };
-            tsBaudRate.SelectedIndexChanged += (s, e) => { if (m_SerialConnection.Source is SharedRS232Port Serial) Serial.BaudRate = tsBaudRate.SelectedBaudRate; };
+            tsPort.SelectedIndexChanged += (s, e) => { if (!m_bShowingSerialSource && m_SerialConnection.Source is SharedRS232Port Serial) Serial.PortName = tsPort.SelectedPort; };
+            tsBaudRate.SelectedIndexChanged += (s, e) => { if (!m_bShowingSerialSource && m_SerialConnection.Source is SharedRS232Port Serial) Serial.BaudRate = tsBaudRate.SelectedBaudRate; };
             tsConnect.Click += tsConnect_Click;
             m_SerialConnection.ConnectionStateChanged += (s, e) => OnUIThread(() => tsConnect.Checked = e.IsConnected);
             m_Monitor.SourceChanged += Monitor_SourceChanged;
             bttnSend.Click += bttnSend_Click;
 
+            // Loaded before the panels and editors are built, so they show the saved settings.
+            if (m_App.ProjectPath != null)
+            {
+                using (var Store = new ProjectStore(m_App.ProjectPath))
+                    m_App.Load(Store);
+            }
             m_App.SourceManager.NewSource += (s, e) => OnUIThread(() => AddSourceControls(e.Source));
             m_App.SourceManager.RemovedSource += (s, e) => OnUIThread(() => RemoveSourceControls(e.Source));
+            m_App.SourceManager.DefaultSourceChanged += (s, e) => OnUIThread(() => m_Monitor.Source = e.Source);
             foreach (var Source in m_App.SourceManager.SortedSources)
                 AddSourceControls(Source);
+            m_Monitor.Source = m_App.SourceManager.DefaultSource;
+            if (FirstSerialSource() is SharedRS232Port FirstSerial)
+                SetSerialSource(FirstSerial);
         }
 
         protected override void OnLoad(EventArgs e)
         {
             base.OnLoad(e);
             Split.SplitterDistance = 460;
+            FitSourceList();
             if (m_App.ProjectPath != null)
-            {
-                using (var Store = new ProjectStore(m_App.ProjectPath))
-                    m_App.Load(Store);
-                m_Monitor.Source = m_App.SourceManager.DefaultSource;
                 m_App.ConnectStartupSources();
-            }
         }
 
         /// <summary>
@@ -141,7 +148,8 @@ namespace ZENVAREL.Shell
         }
 
         /// <summary>
-        /// One item per source; each of its choices makes the source the one the monitor shows.
+        /// One item per source; each of its choices makes the source the default source, which the
+        /// monitor shows.
         /// </summary>
         private void BuildSourceMenu()
         {
@@ -149,7 +157,7 @@ namespace ZENVAREL.Shell
             foreach (var Source in m_App.SourceManager.SortedSources)
             {
                 var Item = new ToolStripSourceItem(Source, m_Monitor.Source);
-                EventHandler fnChoose = (s, e) => { m_Monitor.Source = Source; mnuSource.DropDown.Close(); };
+                EventHandler fnChoose = (s, e) => { m_App.SourceManager.DefaultSource = Source; mnuSource.DropDown.Close(); };
                 Item.Click += fnChoose;
                 Item.ApplyAll += fnChoose;
                 Item.ApplyMatching += fnChoose;
@@ -178,6 +186,17 @@ namespace ZENVAREL.Shell
             var Editor = m_App.SourceEditorManager.CreateAdvancedPanelFor(Source).UI;
             m_SourceControls[Source] = new[] { Panel, Editor };
             pnlSources.Controls.AddRange(m_SourceControls[Source]);
+            if (IsHandleCreated)
+                FitSourceList();
+        }
+
+        /// <summary>
+        /// Widens the source list to its widest panel or editor (Mono's larger font widens them).
+        /// </summary>
+        private void FitSourceList()
+        {
+            int nWidth = pnlSources.Controls.Cast<Control>().Select(c => c.Width + c.Margin.Horizontal).DefaultIfEmpty(0).Max();
+            Split.SplitterDistance = Math.Max(Split.SplitterDistance, nWidth + SystemInformation.VerticalScrollBarWidth);
         }
 
         private void RemoveSourceControls(SerialSource Source)
@@ -196,19 +215,41 @@ namespace ZENVAREL.Shell
         }
 
         /// <summary>
-        /// The serial source the toolbar sets: made through the manager when there is none, at the
-        /// first connect.
+        /// The serial source the toolbar sets: the first serial source, or one made through the
+        /// manager when there is none, at the first connect.
         /// </summary>
         private SharedRS232Port GetSerialSource()
         {
             if (m_SerialConnection.Source == null)
-            {
-                var Source = m_App.SourceManager.Sources.FirstOrDefault(x => x.GetType() == typeof(SharedRS232Port)) as SharedRS232Port
-                    ?? m_App.SourceManager.CreateSource<SharedRS232Port>();
-                m_SerialConnection.SetSource(Source);
-                tsConnect.Checked = Source.IsConnected;
-            }
+                SetSerialSource(FirstSerialSource() ?? m_App.SourceManager.CreateSource<SharedRS232Port>());
             return (SharedRS232Port)m_SerialConnection.Source;
+        }
+
+        private SharedRS232Port FirstSerialSource() =>
+            m_App.SourceManager.Sources.FirstOrDefault(x => x.GetType() == typeof(SharedRS232Port)) as SharedRS232Port;
+
+        /// <summary>
+        /// The toolbar shows the port and baud rate of the source it sets, also when they are
+        /// changed in its editor.
+        /// </summary>
+        private void SetSerialSource(SharedRS232Port Source)
+        {
+            m_SerialConnection.SetSource(Source);
+            tsConnect.Checked = Source.IsConnected;
+            Source.RS232PortChanged += (s, e) => OnUIThread(ShowSerialSource);
+            Source.BaudRateChanged += (s, e) => OnUIThread(ShowSerialSource);
+            ShowSerialSource();
+        }
+
+        private void ShowSerialSource()
+        {
+            if (m_SerialConnection.Source is SharedRS232Port Serial)
+            {
+                m_bShowingSerialSource = true;
+                tsPort.SelectedPort = Serial.PortName;
+                tsBaudRate.SelectedBaudRate = Serial.BaudRate;
+                m_bShowingSerialSource = false;
+            }
         }
 
         private async void tsConnect_Click(object sender, EventArgs e)
@@ -232,10 +273,22 @@ namespace ZENVAREL.Shell
         private void Monitor_SourceChanged(object sender, SerialSourceEventArgs e)
         {
             foreach (var Source in m_App.SourceManager.Sources)
+            {
                 Source.DataDestinations.Remove<IBinaryDataReceived>(this);
+                Source.DisplayNameChanged -= Monitor_DisplayNameChanged;
+            }
             m_QueueContext = m_LastReceivedContext = null;
             lblMonitor.Text = "Monitor: " + (e.Source?.DisplayName ?? "no source");
-            e.Source?.DataDestinations.Register<IBinaryDataReceived>(this);
+            if (e.Source != null)
+            {
+                e.Source.DataDestinations.Register<IBinaryDataReceived>(this);
+                e.Source.DisplayNameChanged += Monitor_DisplayNameChanged;
+            }
+        }
+
+        private void Monitor_DisplayNameChanged(object sender, DisplayNameChangedEventArgs e)
+        {
+            OnUIThread(() => lblMonitor.Text = "Monitor: " + ((SerialSource)sender).DisplayName);
         }
 
         /// <summary>

@@ -28,8 +28,9 @@ namespace ZENVAREL.Tests
 		}
 
 		[Fact]
-		public void TheProgramAddsALoopbackEchoesALineAndBringsItBackConnected()
+		public void TheProgramAddsALoopbackEchoesALineAndBringsItBackConnectedAndMonitored()
 		{
+			int nMonitored;
 			string strProject = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".zvp");
 			try
 			{
@@ -38,11 +39,14 @@ namespace ZENVAREL.Tests
 				{
 					Window.Show();
 					var mnuAdd = Field<ToolStripMenuItem>(Window, "mnuAdd");
-					mnuAdd.DropDownItems.Cast<ToolStripItem>().Single(x => x.Text == "Loopback").PerformClick();
-					var Source = App.SourceManager.Sources.OfType<LoopbackSource>().Single();
+					var AddLoopback = mnuAdd.DropDownItems.Cast<ToolStripItem>().Single(x => x.Text == "Loopback");
+					AddLoopback.PerformClick();
+					AddLoopback.PerformClick();
+					var Source = App.SourceManager.SortedSources.Last();
+					nMonitored = Source.Id;
 
-					// Connect from its compact panel.
-					var Panel = Field<FlowLayoutPanel>(Window, "pnlSources").Controls.OfType<ccGenericSourcePanel>().Single();
+					// Connect the second from its compact panel.
+					var Panel = Field<FlowLayoutPanel>(Window, "pnlSources").Controls.OfType<ccGenericSourcePanel>().Last();
 					var chkConnect = Field<CheckBox>(Panel, "chkConnect");
 					typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(chkConnect, new object[] { EventArgs.Empty });
 					WaitFor(() => Source.IsConnected);
@@ -50,7 +54,7 @@ namespace ZENVAREL.Tests
 					// Choose it in the Source menu, then send a line from the monitor.
 					var mnuSource = Field<ToolStripMenuItem>(Window, "mnuSource");
 					mnuSource.ShowDropDown();
-					mnuSource.DropDownItems.OfType<ToolStripSourceItem>().Single().PerformClick();
+					mnuSource.DropDownItems.OfType<ToolStripSourceItem>().Last().PerformClick();
 					Field<TextBox>(Window, "txtSend").Text = "ping";
 					Field<Button>(Window, "bttnSend").PerformClick();
 					var txtReceived = Field<TextBox>(Window, "txtReceived");
@@ -62,10 +66,14 @@ namespace ZENVAREL.Tests
 				using (var Window = new MainWindow(App))
 				{
 					Window.Show();
-					var Source = App.SourceManager.Sources.OfType<LoopbackSource>().Single();
+					Assert.True(App.SourceManager.TryGetSource(nMonitored, out var Source));
 					WaitFor(() => Source.IsConnected);
 					Assert.Equal(Source, App.SourceManager.DefaultSource);
-					Assert.Single(Field<FlowLayoutPanel>(Window, "pnlSources").Controls.OfType<ccLoopback>());
+					Assert.Equal(2, Field<FlowLayoutPanel>(Window, "pnlSources").Controls.OfType<ccLoopback>().Count());
+
+					// The monitor comes back on the source chosen, and its label follows a rename.
+					Source.DisplayName = "Renamed";
+					Assert.Equal("Monitor: Renamed", Field<Label>(Window, "lblMonitor").Text);
 					Window.Close();
 				}
 			}

@@ -37,6 +37,8 @@ namespace ZENVAREL.Tests
 			var Data = Received.On(Source);
 			Source.Write(new byte[] { 1, 2, 3 }, 0, 3);
 			Assert.Equal(new byte[] { 1, 2, 3 }, Data.Next().Value);
+			Source.Write(new byte[] { 9, 5, 6, 9 }, 1, 2);
+			Assert.Equal(new byte[] { 5, 6 }, Data.Next().Value);
 
 			Source.Disconnect();
 			Source.Write(new byte[] { 4 }, 0, 1);
@@ -69,6 +71,19 @@ namespace ZENVAREL.Tests
 			Saved.ConnectAsync().Wait();
 			Manager.RemoveSource(Saved);
 			Assert.True(Manager.TryGetSource(4242, out _));
+		}
+
+		[Fact]
+		public void AConnectAskedForWhileOneIsPendingLeavesThatOneCancellable()
+		{
+			var Source = new SlowLoopback(m_App.ProtocolManager);
+			m_App.SourceManager.AddSource(Source);
+			var First = Source.ConnectAsync();
+			Assert.Throws<SerialConnectionException>(() => Source.ConnectAsync().GetAwaiter().GetResult());
+			Source.CancelConnection();
+			Assert.True(First.ContinueWith(t => { }).Wait(5000), "the pending connect was not cancelled");
+			Assert.True(First.IsCanceled);
+			Assert.False(Source.IsConnected);
 		}
 
 		[Fact]
@@ -105,6 +120,34 @@ namespace ZENVAREL.Tests
 			var Queue = new TransmitQueueDestination(Source, Context);
 			Queue.Queue(new IMessage[] { new ASCIIMessage("one", false, false, false), new ASCIIMessage("two", false, false, false) });
 			Assert.Equal("onetwo", Data.Text(6));
+
+			// Sends slower than the queue's tick still go one at a time and in order.
+			var Slow = new SlowSender();
+			Context.DataDestinations.Register<IBinaryDestination>(Slow);
+			Queue.Queue(new IMessage[] { new ASCIIMessage("a", false, false, false), new ASCIIMessage("b", false, false, false), new ASCIIMessage("c", false, false, false) });
+			Assert.Equal("abc", Data.Text(3));
+			for (int i = 0; i < 100 && Slow.Sent.Count < 3; i++)
+				System.Threading.Thread.Sleep(50);
+			Assert.Equal(new[] { "a", "b", "c" }, Slow.Sent);
+			Assert.False(Slow.Overlapped);
+		}
+
+		private class SlowSender : IBinaryDestination
+		{
+			public readonly List<string> Sent = new List<string>();
+			public bool Overlapped;
+			private int m_nBusy;
+
+			public void Send(IDataContext Context, byte[] abyData)
+			{
+				Overlapped |= System.Threading.Interlocked.Increment(ref m_nBusy) > 1;
+				System.Threading.Thread.Sleep(120);
+				lock (Sent)
+					Sent.Add(Encoding.ASCII.GetString(abyData));
+				System.Threading.Interlocked.Decrement(ref m_nBusy);
+			}
+
+			public void Send(IDataContext Context, IMessage Msg) { }
 		}
 
 		[Fact]
@@ -123,6 +166,12 @@ namespace ZENVAREL.Tests
 			Source.Write(Encoding.ASCII.GetBytes("d}{}{!}"), 0, 7);
 			Assert.Equal(new[] { "ab", "cd" }, Messages);
 			Assert.Equal("bad message", Errors.Next());
+
+			// The handler search goes past a dynamic assembly.
+			System.Reflection.Emit.AssemblyBuilder.DefineDynamicAssembly(new System.Reflection.AssemblyName("Dynamic"), System.Reflection.Emit.AssemblyBuilderAccess.Run);
+			var Found = new List<Type>();
+			new MessageHandlerSearchEngine(typeof(IBracedMessage)).FindHandlers((a, t) => Found.Add(t));
+			Assert.Equal(new[] { typeof(BracedMessages) }, Found);
 		}
 
 		[Fact]
@@ -179,7 +228,8 @@ namespace ZENVAREL.Tests
 			void Message(string strText);
 		}
 
-		private class BracedMessages : IBracedMessage
+		[MessageHandler(typeof(IBracedMessage))]
+		public class BracedMessages : IBracedMessage
 		{
 			private readonly List<string> m_Messages;
 			public BracedMessages(List<string> Messages) { m_Messages = Messages; }

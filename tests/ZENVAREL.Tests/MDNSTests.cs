@@ -118,6 +118,11 @@ namespace ZENVAREL.Tests
 				Remote.SelectedIndex = 1;
 				Raise(Remote, "SelectionChangeCommitted");
 				Assert.Equal(new MulticastDNSAddress("lab", "_telnet._tcp"), Chosen);
+
+				// Without an mDNS service the Service link does nothing.
+				m_App.Services.RemoveService(typeof(IMDNSService));
+				var Link = (LinkLabel)Editor.Controls.Find("llService", true)[0];
+				typeof(LinkLabel).GetMethod("OnLinkClicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Link, new object[] { new LinkLabelLinkClickedEventArgs(null) });
 			}
 		}
 	}

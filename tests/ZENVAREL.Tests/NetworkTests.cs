@@ -95,6 +95,25 @@ namespace ZENVAREL.Tests
 					}
 					WaitFor(() => Source.ConnectionState == ConnectionState.Disconnected);
 				}
+
+				// Closed and opened again at once, the new connection stays up.
+				var Again = m_App.SourceManager.CreateSource<SharedTCPClientPort>();
+				Again.Destination = RawIPAddress.LocalHost(nPort);
+				Again.ConnectAsync().Wait();
+				using (var Old = Listener.AcceptTcpClient())
+				{
+					WaitFor(() => Again.ConnectionProgress == TcpConnectionProgress.Connected);
+					Again.Disconnect();
+					Again.ConnectAsync().Wait();
+					using (var Peer = Listener.AcceptTcpClient())
+					{
+						WaitFor(() => Again.ConnectionProgress == TcpConnectionProgress.Connected);
+						Thread.Sleep(300);
+						Assert.Equal(ConnectionState.Connected, Again.ConnectionState);
+						Again.Write(Bytes("more"), 0, 4);
+						Assert.Equal("more", ReadText(Peer.GetStream(), 4));
+					}
+				}
 			}
 			finally
 			{

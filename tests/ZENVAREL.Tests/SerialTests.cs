@@ -9,6 +9,7 @@ using System.Text;
 using System.Threading;
 using Xunit;
 using ZENVAREL.Persistence;
+using ZENVAREL.Protocols.DataInterface;
 using ZENVAREL.SerialEngine;
 using ZENVAREL.Services;
 using ZENVAREL.Shell;
@@ -95,6 +96,17 @@ namespace ZENVAREL.Tests
 			return Source;
 		}
 
+		private class DescribedPorts : PortManager
+		{
+			public void Describe(string strPort, string strDescription, string strDeviceId) => SetDescription(strPort, strDescription, strDeviceId);
+		}
+
+		private class SentBlocks : IBinaryDataSent
+		{
+			public readonly List<string> Sent = new List<string>();
+			public void ProcessData(byte[] SentData) => Sent.Add(Encoding.ASCII.GetString(SentData));
+		}
+
 		private List<string> Ports() => m_App.PortManager.GetSerialPortNames(false, false, false, null).Select(x => x.Name.Port).ToList();
 
 		[Fact]
@@ -117,6 +129,15 @@ namespace ZENVAREL.Tests
 				Assert.Contains(strPort, Ports());
 				Assert.Contains(strPort, Added);
 				Assert.DoesNotContain(strPort, Removed);
+
+				// A description and device id that the platform reports are listed with the port.
+				using (var Described = new DescribedPorts())
+				{
+					Described.GetSerialPortNames(false, false, false, null);
+					Described.Describe(strPort, "Bench meter", "USB\\VID_0403");
+					var Name = Described.GetSerialPortNames(false, false, false, null).Single(x => x.Name.Port == strPort).Name;
+					Assert.Equal(("Bench meter", "USB\\VID_0403"), (Name.Description, Name.DeviceId));
+				}
 			}
 
 			Assert.DoesNotContain(strPort, Ports());
@@ -134,8 +155,11 @@ namespace ZENVAREL.Tests
 
 				Pair.Peer.Write("hello\n");
 				Assert.Equal("hello\n", Data.Text(6));
-				Source.Write(Encoding.ASCII.GetBytes("world\n"), 0, 6);
+				var Sent = new SentBlocks();
+				Source.DataDestinations.Register<IBinaryDataSent>(Sent);
+				Source.Write(Encoding.ASCII.GetBytes("[world\n]"), 1, 6);
 				Assert.Equal("world", Pair.Peer.ReadLine());
+				Assert.Equal(new[] { "world\n" }, Sent.Sent);
 
 				// Mono's read on a closed port lives on and may take the next line, so three rounds.
 				for (int i = 0; i < 3; i++)
@@ -189,6 +213,27 @@ namespace ZENVAREL.Tests
 					Assert.True(Loaded.IsConnected);
 					Loaded.Disconnect();
 				});
+
+				// Saved with user settings only, the port loads back and the configuration stays.
+				string strFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".zvp");
+				try
+				{
+					using (var Store = new ProjectStore(strFile))
+					{
+						using (var Writer = new StoreWriter(Store.GetContainer("serial"), PersistentScope.User))
+							Source.Save(Writer);
+						Store.Commit();
+					}
+					var Other = m_App.SourceManager.CreateSource<SharedRS232Port>();
+					using (var Store = new ProjectStore(strFile))
+						Other.Load(new StoreReader(Store.GetContainer("serial")));
+					Assert.True(Other.PortName.Equals(Source.PortName));
+					Assert.Equal(new RS232PortConfiguration().BaudRate, Other.BaudRate);
+				}
+				finally
+				{
+					File.Delete(strFile);
+				}
 			}
 		}
 	}

@@ -83,6 +83,37 @@ namespace ZENVAREL.Tests
 		}
 	}
 
+	/// <summary>
+	/// A loopback whose connect reports Connecting and waits until it is let go or cancelled.
+	/// </summary>
+	public class SlowLoopback : LoopbackSource
+	{
+		private readonly System.Threading.Tasks.TaskCompletionSource<bool> m_Go = new System.Threading.Tasks.TaskCompletionSource<bool>();
+		private bool m_bConnecting;
+
+		public SlowLoopback(ProtocolManager pm) : base(pm) { }
+
+		public override ConnectionState ConnectionState => m_bConnecting ? ConnectionState.Connecting : base.ConnectionState;
+
+		public void Go() => m_Go.TrySetResult(true);
+
+		protected override async System.Threading.Tasks.Task OpenConnectionAsync(CancellationToken ctAbort)
+		{
+			m_bConnecting = true;
+			RaiseConnectionStateChanged();
+			try
+			{
+				using (ctAbort.Register(() => m_Go.TrySetCanceled()))
+					await m_Go.Task;
+			}
+			finally
+			{
+				m_bConnecting = false;
+			}
+			await base.OpenConnectionAsync(ctAbort);
+		}
+	}
+
 	public static class Restart
 	{
 		/// <summary>

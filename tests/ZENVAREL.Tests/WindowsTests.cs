@@ -218,6 +218,16 @@ namespace ZENVAREL.Tests
 				}
 				Assert.True(Types.Enabled);
 			}
+
+			// A panel made while its source connects shows it connecting, then connected.
+			var Slow = new SlowLoopback(m_App.ProtocolManager);
+			Sources.AddSource(Slow);
+			var Pending = Slow.ConnectAsync();
+			var SlowConnect = F<CheckBox>(Show(new ccGenericSourcePanel(Slow)), "chkConnect");
+			Assert.True(SlowConnect.Checked);
+			Slow.Go();
+			Assert.True(Pending.Wait(5000));
+			Until(() => Slow.IsConnected && SlowConnect.Checked);
 		}
 
 		[Fact]
@@ -264,6 +274,9 @@ namespace ZENVAREL.Tests
 			On(Address, "Validated");
 			F<NumericUpDown>(IP, "numDestinationPort").Value = 5001;
 			Assert.Equal(new[] { "127.0.0.2:5000", "127.0.0.2:5001" }, Seen.Skip(Seen.Count - 2).Select(x => ((RawIPAddress)x).EndPoint.ToString()));
+			Address.Text = "127.0.0.1";
+			On(Address, "Validated");
+			Assert.Equal("127.0.0.1:5001", ((RawIPAddress)Seen.Last()).EndPoint.ToString());
 			Assert.Same(IP, Editor.Controls[0]);
 		}
 
@@ -338,9 +351,12 @@ namespace ZENVAREL.Tests
 			Assert.False(Loop.IsConnected);
 			Assert.Equal(CheckState.Unchecked, Connect.CheckState);
 
-			// Connected elsewhere, the button follows, and disconnecting is not gated.
+			// Connected elsewhere, the button follows, also where it may not start a connect, and
+			// disconnecting is not gated.
+			Connect.CanConnect = false;
+			Assert.False(Connect.Enabled);
 			Loop.ConnectAsync().Wait();
-			Until(() => Connect.Checked);
+			Until(() => Connect.Checked && Connect.Enabled);
 			On(Connect, "Click");
 			Assert.False(Loop.IsConnected);
 		}

@@ -156,7 +156,8 @@ namespace ZENVAREL.Tests
 			var Remote = new BlockingCollection<ReceivedRemoteCommandResponsePacket>();
 			m_XBee.RemoteCommandResponseMessageReceived += (s, e) => Remote.Add(e.Packet);
 			int nResets = 0;
-			m_XBee.NodeReset += (s, e) => nResets++;
+			// A subscriber may wait on another thread that asks the manager.
+			m_XBee.NodeReset += (s, e) => { if (System.Threading.Tasks.Task.Run(() => m_XBee.GetStatsSnapshot()).Wait(2000)) nResets++; };
 
 			m_Source.SendRemoteDeviceCommand(Node, "D1", new byte[] { 5 }, false);
 			Expect(Frame("17 01 00 13 A2 00 40 A1 B2 C3 FF FE 02 44 31 05"));

@@ -61,13 +61,14 @@ namespace ZENVAREL.Protocols
         protected byte[] ProcessEscapes(string strText, bool bAppendCR, bool bAppendLF)
         {
             // Null or empty text with no line endings yields an empty array; with a line ending
-            // requested it falls through to the loop.
+            // requested it falls through to the loop as empty text.
             if (string.IsNullOrEmpty(strText))
             {
                 if (!bAppendCR && !bAppendLF)
                 {
                     return new byte[0];
                 }
+                strText = string.Empty;
             }
 
             // Parse the text string for countrol characters

@@ -52,9 +52,8 @@ namespace ZENVAREL.Protocols
         {
             lock (m_oLock)
             {
-                // Comparing against null means, for a value type T, a default item counts as not
-                // found.
-                if (m_MasterList.FirstOrDefault(fnPredicate) == null)
+                // Any is used rather than a null test, so value-type items and null items are found.
+                if (!m_MasterList.Any(fnPredicate))
                 {
                     // The factory runs under the lock, so it must not call back into this list.
                     T newItem = fnFactory();

@@ -30,8 +30,8 @@ namespace ZENVAREL.Protocols
             foreach (var LoadedAssembly in AppDomain.CurrentDomain.GetAssemblies())
             {
                 // This is a plain string prefix test, so it is case-sensitive and
-                // culture-sensitive.
-                if (LoadedAssembly.Location.StartsWith(m_strBasePath))
+                // culture-sensitive. A dynamic assembly has no location and is skipped.
+                if (!LoadedAssembly.IsDynamic && LoadedAssembly.Location.StartsWith(m_strBasePath))
                 {
                     FindHandlers(FoundHandler, LoadedAssembly);
                 }

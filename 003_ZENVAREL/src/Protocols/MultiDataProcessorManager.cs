@@ -188,7 +188,7 @@ namespace ZENVAREL.Protocols
 				}
 				else
 				{
-					return GetProcessor(m_DefaultDestination).Context;
+					return GetProcessor(EndPoint).Context;
 				}
 			}
 		}
@@ -211,7 +211,7 @@ namespace ZENVAREL.Protocols
 				}
 				else
 				{
-					return GetProcessor(m_DefaultDestination).DataEndPoint;
+					return GetProcessor(EndPoint).DataEndPoint;
 				}
 			}
 		}

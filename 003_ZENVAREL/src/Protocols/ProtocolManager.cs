@@ -243,12 +243,15 @@ namespace ZENVAREL.Protocols
 
         private void EnsureProtocolManagerInstall(IPluggableProtocolInstaller Installer)
         {
-            // This check has no lock, so concurrent installs of the same protocol could both run
-            // the global configuration.
-            if (!m_InstalledProtocols.Contains(Installer.Id))
+            // Checked and recorded under a lock, so concurrent installs of the same protocol run
+            // the global configuration once.
+            lock (m_InstalledProtocols)
             {
-                Installer.InstallGlobalConfiguration(this);
-                m_InstalledProtocols.Add(Installer.Id);
+                if (!m_InstalledProtocols.Contains(Installer.Id))
+                {
+                    Installer.InstallGlobalConfiguration(this);
+                    m_InstalledProtocols.Add(Installer.Id);
+                }
             }
         }
         #endregion

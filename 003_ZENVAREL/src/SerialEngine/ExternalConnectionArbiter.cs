@@ -146,7 +146,9 @@ namespace ZENVAREL.SerialEngine
 
                 catch (IOException)
                 {
-                    // Fall through and allow another iteration
+                    // The client went away mid-exchange; disconnect so the next pass can wait for
+                    // another client, and allow another iteration.
+                    PipeServer.Disconnect();
                 }
             }
 
@@ -161,11 +163,14 @@ namespace ZENVAREL.SerialEngine
         /// </summary>
         private static void ProcessConnection(SerialSourceManager SourceManager, Dictionary<string, List<int>> PortsToRestore, NamedPipeServerStream PipeServer)
         {
-            // 40 bytes hold at most 20 UTF-16 characters: one prefix character plus a device path
-            // of up to 19 characters. Anything longer is not read in this call.
+            // The message is read in 40-byte pieces until it is complete, so a device path of any
+            // length arrives whole.
             var bInput = new byte[40];
-            var nCount = PipeServer.Read(bInput, 0, 40);
-            var strData = Encoding.Unicode.GetString(bInput, 0, nCount);
+            var msInput = new MemoryStream();
+            do
+                msInput.Write(bInput, 0, PipeServer.Read(bInput, 0, 40));
+            while (!PipeServer.IsMessageComplete);
+            var strData = Encoding.Unicode.GetString(msInput.ToArray());
 
             // Change notifications are prefixed with '-' for the first (disconnect) message and
             // 'r' for the second (reconnect) message. The remainder of the string is the device
@@ -209,8 +214,9 @@ namespace ZENVAREL.SerialEngine
                                     {
                                         // The reconnect blocks this thread, so ports are reopened
                                         // one after another before the client gets its
-                                        // acknowledgement.
-                                        Source.ConnectAsync().Wait();
+                                        // acknowledgement. GetResult rethrows the failure itself,
+                                        // not wrapped in an AggregateException.
+                                        Source.ConnectAsync().GetAwaiter().GetResult();
                                     }
                                     catch (UnauthorizedAccessException)
                                     {

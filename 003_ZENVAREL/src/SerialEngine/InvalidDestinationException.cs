@@ -9,12 +9,10 @@ namespace ZENVAREL.SerialEngine
 	{
 		public IEndPointAddress EndPoint { get; }
 
-		/// <summary>
-		/// The end point is used only in the message; the EndPoint property is never set here.
-		/// </summary>
 		public InvalidDestinationException(IEndPointAddress ep)
 			: base(string.Format("{0} is not a valid destination", ep))
 		{
+			EndPoint = ep;
 		}
 	}
 }

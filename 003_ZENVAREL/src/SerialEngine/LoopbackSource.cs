@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Threading;
 using ZENVAREL.Protocols;
 using System.Threading.Tasks;
@@ -70,14 +71,14 @@ namespace ZENVAREL.SerialEngine
 		}
 
 		/// <summary>
-		/// Written bytes are fed straight back in as received data. The whole array is processed,
-		/// nOffset and nLength are ignored, and writes while closed are dropped.
+		/// Written bytes are fed straight back in as received data: the nLength bytes from nOffset.
+		/// Writes while closed are dropped.
 		/// </summary>
 		public override void Write(byte[] abyData, int nOffset, int nLength)
 		{
 			if(m_bConnected)
 			{
-				m_DataProcessor.Process(abyData);
+				m_DataProcessor.Process(abyData.Skip(nOffset).Take(nLength).ToArray());
 			}
 		}
 	}

@@ -483,6 +483,7 @@ namespace ZENVAREL.SerialEngine
                     // A null description is stored as empty. The raised event, however, carries
                     // the original value.
                     portState.DeviceDescription = strDescription ?? string.Empty;
+                    portState.DeviceId = strDeviceId;
                     bPresent = portState.Present;
                     bFireEvent = true;
                 }

@@ -33,7 +33,8 @@ namespace ZENVAREL.SerialEngine
 
         public RawIPAddress(IPEndPoint ep)
         {
-            m_EndPoint = ep ?? throw new ArgumentNullException(nameof(ep));
+            // A copy, so later changes to the caller's endpoint do not reach this address.
+            m_EndPoint = new IPEndPoint((ep ?? throw new ArgumentNullException(nameof(ep))).Address, ep.Port);
         }
 
         internal RawIPAddress(XmlNode xnEndPoint)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Xml;
@@ -243,6 +244,7 @@ namespace ZENVAREL.SerialEngine
         public async Task ConnectAsync()
         {
             ThrowIfDisposed();
+            CancellationTokenSource cts = null;
             try
             {
                 ConnectionState state = ConnectionState;
@@ -252,10 +254,8 @@ namespace ZENVAREL.SerialEngine
                         break;
 
                     case ConnectionState.Disconnected:
-                        using (CancellationTokenSource cts = GetConnectionTokenSource())
-                        {
-                            await OpenConnectionAsync(cts.Token);
-                        }
+                        cts = GetConnectionTokenSource();
+                        await OpenConnectionAsync(cts.Token);
                         break;
 
                     default:
@@ -266,12 +266,16 @@ namespace ZENVAREL.SerialEngine
             }
             finally
             {
-                // Clearing the token source under the lock keeps CancelConnection from cancelling
-                // a source that is being disposed.
-                lock (m_oConnectionLock)
+                // Only the call that made the token source clears it, so a call that finds a connect
+                // pending leaves that connect cancellable. Disposing it under the lock keeps
+                // CancelConnection from cancelling a disposed token source.
+                if (cts != null)
                 {
-                    m_ctsCancelConnectionOperation?.Dispose();
-                    m_ctsCancelConnectionOperation = null;
+                    lock (m_oConnectionLock)
+                    {
+                        m_ctsCancelConnectionOperation?.Dispose();
+                        m_ctsCancelConnectionOperation = null;
+                    }
                 }
                 // Raised on every attempt, including a no-op on an already connected source and a
                 // failed or cancelled open.
@@ -340,7 +344,7 @@ namespace ZENVAREL.SerialEngine
             DataDestinations.Invoke<IBinaryDataSent>(
                 x =>
                 {
-                    x.ProcessData(abyData);
+                    x.ProcessData(abyData.Skip(nOffset).Take(nLength).ToArray());
                 });
         }
 

@@ -482,18 +482,14 @@ namespace ZENVAREL.SerialEngine
                 {
                     try
                     {
-                        // Connections are made one at a time and block on each. Failures of a
-                        // different kind pass through and stop the loop.
+                        // Connections are made one at a time and block on each.
                         Source.ConnectAsync().Wait();
                     }
-                    catch (AggregateException ae)
+                    catch (AggregateException)
                     {
-                        // The async failure arrives wrapped in an AggregateException. Only the
-                        // listed inner types count as failures; other aggregates are swallowed.
-                        if (ae.InnerExceptions.Any(ie => (ie is UnauthorizedAccessException) || (ie is SerialConnectionException)))
-                        {
-                            FailedPorts.Add(Source);
-                        }
+                        // The async failure arrives wrapped in an AggregateException. Any failure
+                        // leaves the port disconnected, so each counts.
+                        FailedPorts.Add(Source);
                     }
                     catch (UnauthorizedAccessException)
                     {

@@ -232,8 +232,10 @@ namespace ZENVAREL.SerialEngine
             }
 
             XmlDocument configSettings = sr.FindXmlDocument("port-config", PersistentScopeSelection.Project);
-            // DocumentElement is the "rs232-config" element written by Save(IStoreWriter).
-            Configuration = new RS232PortConfiguration(configSettings.DocumentElement);
+            // DocumentElement is the "rs232-config" element written by Save(IStoreWriter). A store
+            // saved without project configuration has none, and the current configuration stays.
+            if (configSettings != null)
+                Configuration = new RS232PortConfiguration(configSettings.DocumentElement);
         }
 
         /// <summary>

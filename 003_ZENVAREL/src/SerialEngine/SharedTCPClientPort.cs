@@ -329,12 +329,19 @@ namespace ZENVAREL.SerialEngine
 			}
 			finally
 			{
-				// Always ends in Disconnected and clears the stream, whatever the exit path.
-				ConnectionProgress = TcpConnectionProgress.Disconnected;
+				// Ends in Disconnected and clears the stream, whatever the exit path, unless a close
+				// and reopen has already started another connection, whose state is left alone.
+				bool bCurrent;
+				lock(m_oLock)
+					bCurrent = m_ctsStopConnection == null || m_ctsStopConnection.Token == ctStop;
+
+				if(bCurrent)
+					ConnectionProgress = TcpConnectionProgress.Disconnected;
 
 				lock(m_oLock)
 				{
-					m_ActiveStream = null;
+					if(bCurrent)
+						m_ActiveStream = null;
 				}
 			}
 		}

@@ -434,6 +434,24 @@ namespace ZENVAREL.SerialEngine
                 // read again
                 Args.m_Connection.BeginReceive(ReceiverCallback, Args);
             }
+            catch (SocketException Ex) when (Ex.SocketErrorCode == SocketError.ConnectionReset)
+            {
+                // A port-unreachable answer to an earlier send is reported on the next receive.
+                // Only that send failed and the socket still works, so receiving goes on.
+                try
+                {
+                    Args.m_Connection.BeginReceive(ReceiverCallback, Args);
+                }
+                catch (SocketException)
+                {
+                    // stop receiving
+                    Args.m_Port.CloseConnection();
+                }
+                catch (ObjectDisposedException)
+                {
+                    // stop receiving
+                }
+            }
             catch (SocketException Ex)
             {
                 // A socket error is logged and closes the whole connection.

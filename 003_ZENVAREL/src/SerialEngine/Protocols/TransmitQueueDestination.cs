@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Timers;
 using ZENVAREL.Protocols;
 
@@ -103,36 +104,47 @@ namespace ZENVAREL.SerialEngine.Protocols
         }
         /// <summary>
         /// Runs on a thread-pool thread. The message is taken under the lock but sent outside it,
-        /// so a slow send does not block Queue or ClearQueue.
+        /// so a slow send does not block Queue or ClearQueue. A tick that comes while the previous
+        /// one is still sending does nothing, so messages go out one at a time and in order; the
+        /// timer keeps running while messages wait.
         /// </summary>
         private void TransmitTimer_Ellapsed(object sender, EventArgs e)
         {
-            IMessage msg = null;
-            lock (m_oLock)
+            if (!Monitor.TryEnter(m_oSendLock))
+                return;
+            try
             {
-                if (m_TransmitQueue.Count > 0)
+                IMessage msg = null;
+                lock (m_oLock)
                 {
-                    msg = m_TransmitQueue.Dequeue();
-                    // The timer stops only when a tick empties the queue; an empty queue found on
-                    // entry leaves it running.
-                    if (m_TransmitQueue.Count == 0)
+                    if (m_TransmitQueue.Count > 0)
                     {
-                        m_TransmitTimer.Stop();
+                        msg = m_TransmitQueue.Dequeue();
+                        // The timer stops only when a tick empties the queue; an empty queue found on
+                        // entry leaves it running.
+                        if (m_TransmitQueue.Count == 0)
+                        {
+                            m_TransmitTimer.Stop();
+                        }
                     }
                 }
-            }
-            // Null and empty messages are dropped without being sent.
-            if (msg != null && !msg.IsEmpty)
-            {
-                // All blocks are joined in order into one buffer, so blocks of 3 and 5 bytes go
-                // out as one 8-byte send.
-                byte[] abyMessage = msg.GetBlockIterator().SelectMany(x => x).ToArray();
-                // Sent to every registered binary destination of the context. m_Context is not
-                // null-checked in the constructor, so a null context fails here.
-                m_Context.DataDestinations.Invoke<IBinaryDestination>(x =>
+                // Null and empty messages are dropped without being sent.
+                if (msg != null && !msg.IsEmpty)
                 {
-                    x.Send(m_Context, abyMessage);
-                });
+                    // All blocks are joined in order into one buffer, so blocks of 3 and 5 bytes go
+                    // out as one 8-byte send.
+                    byte[] abyMessage = msg.GetBlockIterator().SelectMany(x => x).ToArray();
+                    // Sent to every registered binary destination of the context. m_Context is not
+                    // null-checked in the constructor, so a null context fails here.
+                    m_Context.DataDestinations.Invoke<IBinaryDestination>(x =>
+                    {
+                        x.Send(m_Context, abyMessage);
+                    });
+                }
+            }
+            finally
+            {
+                Monitor.Exit(m_oSendLock);
             }
         }
         #endregion
@@ -142,6 +154,7 @@ namespace ZENVAREL.SerialEngine.Protocols
         private readonly System.Timers.Timer m_TransmitTimer;
         private const int m_nTransmitInterval = 50;
         private readonly Object m_oLock = new Object();
+        private readonly Object m_oSendLock = new Object();
         private readonly Queue<IMessage> m_TransmitQueue = new Queue<IMessage>();
 
         #endregion

@@ -307,6 +307,7 @@ namespace ZENVAREL.SerialEngine.Xbee
         /// </summary>
         void ResetPacketBuffer() {
             m_bOverflow = false;
+            m_bUnescapeNext = false;
             m_nNextByte = 0;
             m_byRunningChecksum = 0;
         }
@@ -353,6 +354,7 @@ namespace ZENVAREL.SerialEngine.Xbee
         }
 
         private void HandleModemStatus(byte[] abyFrameData) {
+            bool bNodeReset = false;
             lock (m_oLock) {
                 // Only one-byte status frames are decoded. Any other length is dropped without
                 // counting.
@@ -360,9 +362,9 @@ namespace ZENVAREL.SerialEngine.Xbee
                     switch (abyFrameData[0]) {
                         case 0:
                             ++m_Stats.Modem_NodeReset;
-                            // NodeReset is raised while m_oLock is held, so a subscriber that
-                            // waits on another thread which needs this manager can deadlock.
-                            RaiseNodeReset();
+                            // NodeReset is raised after m_oLock is released, so subscribers
+                            // never run inside the lock.
+                            bNodeReset = true;
                             break;
                         case 1:
                             ++m_Stats.Modem_WatchdogReset;
@@ -387,6 +389,10 @@ namespace ZENVAREL.SerialEngine.Xbee
                             break;
                     };
                 }
+            }
+
+            if (bNodeReset) {
+                RaiseNodeReset();
             }
         }
 
@@ -556,19 +562,24 @@ namespace ZENVAREL.SerialEngine.Xbee
         /// address.
         /// </summary>
         private void AddUnknownAddresses(int nAddressValue, eDeviceType eDevType, eDeviceLocation devLocation, string sNodeIdentifier) {
-            if (!m_XbeeDevices.ContainsKey(nAddressValue)) {
-                XBeeDevice newDevice = new XBeeDevice(nAddressValue, eDevType, devLocation, sNodeIdentifier);
-                m_XbeeDevices.Add(nAddressValue, newDevice);
-                RaiseNewAddress(newDevice);
-            } else {
-                // Some devices might not have told us there type yet (since type has never been added to responses in API mode 1... scum!)
-                // This is a quick work around for that.
-                if (m_XbeeDevices[nAddressValue].type == eDeviceType.Unknown && m_XbeeDevices[nAddressValue].type != eDevType) {
-                    m_XbeeDevices.Remove(nAddressValue);
-                    XBeeDevice newDevice = new XBeeDevice(nAddressValue, eDevType, devLocation, sNodeIdentifier);
+            // The book is changed under m_oLock and NewDevice is raised after it is released.
+            XBeeDevice newDevice = null;
+            lock (m_oLock) {
+                if (!m_XbeeDevices.ContainsKey(nAddressValue)) {
+                    newDevice = new XBeeDevice(nAddressValue, eDevType, devLocation, sNodeIdentifier);
                     m_XbeeDevices.Add(nAddressValue, newDevice);
-                    RaiseNewAddress(newDevice);
+                } else {
+                    // Some devices might not have told us there type yet (since type has never been added to responses in API mode 1... scum!)
+                    // This is a quick work around for that.
+                    if (m_XbeeDevices[nAddressValue].type == eDeviceType.Unknown && m_XbeeDevices[nAddressValue].type != eDevType) {
+                        m_XbeeDevices.Remove(nAddressValue);
+                        newDevice = new XBeeDevice(nAddressValue, eDevType, devLocation, sNodeIdentifier);
+                        m_XbeeDevices.Add(nAddressValue, newDevice);
+                    }
                 }
+            }
+            if (newDevice != null) {
+                RaiseNewAddress(newDevice);
             }
         }
         #endregion

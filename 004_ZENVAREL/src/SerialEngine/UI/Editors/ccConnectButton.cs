@@ -256,6 +256,7 @@ namespace ZENVAREL.SerialEngine.UI.Editors
         void Source_ConnectionStateChanged(object sender, ConnectionStateChanged e)
         {
             UpdateState(e.Source.ConnectionState);
+            UpdateControls();
         }
 
         void ccConnectButton_ParentChanged(object sender, EventArgs e)

@@ -9,8 +9,8 @@ namespace ZENVAREL.SerialEngine.UI.Editors
     public partial class ccIPEndPoint : ccEndPointEditorBase
     {
         /// <summary>
-        /// Holds the last address set in code or by broadcast. Validated compares against it and
-        /// raises only when the user's address differs.
+        /// Holds the last address set in code, by broadcast or by the user. Validated compares
+        /// against it and raises only when the user's address differs.
         /// </summary>
         private IPAddress m_IpAddress;
 
@@ -80,6 +80,7 @@ namespace ZENVAREL.SerialEngine.UI.Editors
         {
             if (!m_IpAddress.Equals(ipDestination.IPAddress))
             {
+                m_IpAddress = ipDestination.IPAddress;
                 RaiseEndPointChanged(EndPoint);
             }
         }

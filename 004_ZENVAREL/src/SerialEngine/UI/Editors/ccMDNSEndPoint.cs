@@ -150,7 +150,7 @@ namespace ZENVAREL.SerialEngine.UI.Editors
         {
             var targetService = AppServices.GetService<IMDNSService>();
 
-            targetService.Manage(this);
+            targetService?.Manage(this);
         }
 
         #endregion 

@@ -96,6 +96,7 @@ namespace ZENVAREL.SerialEngine.UI.Editors
                 if (m_AvailableAddressTypes.HasFlag(EndPointAddressTypes.IPAddress))
                     this.cbAddressType.Items.Add(this.m_IPControl);
 
+                this.cbAddressType.SelectedIndexChanged -= this.cbAddressType_SelectedIndexChanged;
                 this.cbAddressType.SelectedIndexChanged += this.cbAddressType_SelectedIndexChanged;
 
                 if (cbAddressType.Items.Count > 0)

@@ -13,7 +13,7 @@ namespace ZENVAREL.SerialEngine.UI.Editors {
 
         protected void SetConnectionState(CheckBox chkConnect, ConnectionState cs) {
             // Any state but Disconnected shows as checked, and Checked is set before the switch,
-            // which can still throw.
+            // which throws for a state it does not know.
             chkConnect.Checked = cs != ConnectionState.Disconnected;
             switch (cs) {
                 case ConnectionState.Disconnected:
@@ -24,6 +24,9 @@ namespace ZENVAREL.SerialEngine.UI.Editors {
                     break;
                 case ConnectionState.SomeConnected:
                     chkConnect.Image = Resources.Labelled_SomeConnected;
+                    break;
+                case ConnectionState.Connecting:
+                    chkConnect.Image = Resources.Labelled_Connecting1;
                     break;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(cs));

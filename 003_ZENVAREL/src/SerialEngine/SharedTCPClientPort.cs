@@ -336,12 +336,13 @@ namespace ZENVAREL.SerialEngine
 					bCurrent = m_ctsStopConnection == null || m_ctsStopConnection.Token == ctStop;
 
 				if(bCurrent)
+				{
 					ConnectionProgress = TcpConnectionProgress.Disconnected;
 
-				lock(m_oLock)
-				{
-					if(bCurrent)
+					lock(m_oLock)
+					{
 						m_ActiveStream = null;
+					}
 				}
 			}
 		}

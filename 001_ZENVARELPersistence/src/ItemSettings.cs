@@ -63,8 +63,7 @@ namespace ZENVAREL.Persistence
 		/// </summary>
 		public void SetSecure(String strName, String strValue, String strPassword)
 		{
-			var output = AESThenHMAC.SimpleEncryptWithPassword(strValue, strPassword, null);
-			this.Set(strName, output);
+			this.Set(strName, AESThenHMAC.SimpleEncryptWithPassword(strValue, strPassword, null));
 		}
 
 		public void Set(String strName, IEnumerable<String> Values)

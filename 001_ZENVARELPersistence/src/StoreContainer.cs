@@ -68,10 +68,8 @@ namespace ZENVAREL.Persistence
 
 		public void Replace(String strName, SD.Icon ico, PersistentScopeSelection Scope)
 		{
-			SD.Imaging.ImageFormat Format = SD.Imaging.ImageFormat.Icon;
-
 			Uri uriPart = this.m_Container.CreateImagePartUri(strName);
-			using (Stream s = GetPart(uriPart, Scope, GetMimeType(Format), "Content").GetStream(FileMode.Create, FileAccess.ReadWrite))
+			using (Stream s = GetPart(uriPart, Scope, GetMimeType(SD.Imaging.ImageFormat.Icon), "Content").GetStream(FileMode.Create, FileAccess.ReadWrite))
 			{
 				ico.Save(s);
 			}
@@ -191,8 +189,6 @@ namespace ZENVAREL.Persistence
 			if (String.IsNullOrEmpty(strName))
 				throw new ArgumentNullException("strName");
 
-			SD.Imaging.ImageFormat Format = SD.Imaging.ImageFormat.Icon;
-
 			Uri uriPart = this.m_Container.CreateImagePartUri(strName);
 			PackagePart part = this.FindPart(uriPart, Scope);
 			if (part == null)
@@ -251,14 +247,13 @@ namespace ZENVAREL.Persistence
 		/// </summary>
 		private PackagePart GetPart(Uri uriPart, PersistentScopeSelection Scope, String strMimeType, String strContentRelationship)
 		{
-			Package oldPackage = this.m_Packages.Select(Scope, FileAccess.Write);
-			if (oldPackage.PartExists(uriPart))
+			Package package = this.m_Packages.Select(Scope, FileAccess.Write);
+			if (package.PartExists(uriPart))
 			{
-				return oldPackage.GetPart(uriPart);
+				return package.GetPart(uriPart);
 			}
 			else
 			{
-				Package package = this.m_Packages.Select(Scope, FileAccess.Write);
 				PackagePart packagePart = package.CreatePart(uriPart, strMimeType, CompressionOption.Normal);
 				this.CreateRelationship(packagePart.Uri, Scope, strContentRelationship);
 				return packagePart;

@@ -1,34 +1,39 @@
-using ZENVAREL.SerialEngine.UI.Properties;
 using System;
+using System.ComponentModel;
+
+using ZENVAREL.Protocols;
 
 namespace ZENVAREL.SerialEngine.UI.Editors
 {
-    /// <summary>
-    /// Creates a source of TSource through the manager, then optionally adjusts it. The site
-    /// argument is not used here.
-    /// </summary>
-    public class GeneralSourceCreator<TSource> : SourceCreator
-        where TSource : SerialSource
+    public class GeneralSourceCreator : SourceCreator
     {
-        private readonly Action<TSource> m_fnCustomize;
+        private readonly Func<ProtocolManager, SerialSource>    m_fnCreator;
 
-        public GeneralSourceCreator(string strLabel)
-            : base(strLabel)
-        { }
-
-        public GeneralSourceCreator(string strLabel, Action<TSource> fnCustomize)
-            : base(strLabel)
+        public GeneralSourceCreator(string strLabel, Func<ProtocolManager, SerialSource> fnCreator) : base(strLabel)
         {
-            this.m_fnCustomize = fnCustomize;
+            // Checked at construction so a missing factory fails when the creator is registered,
+            // not later when an editor calls Create.
+            if (fnCreator == null)
+            {
+                throw new ArgumentNullException("fnCreator");
+            }
+
+            m_fnCreator     = fnCreator;
         }
 
-        public override SerialSource Create(SerialSourceManager ssm, System.ComponentModel.ISite Site)
+        public override SerialSource Create(SerialSourceManager ssm, ISite Site)
         {
-            var source = ssm.CreateSource<TSource>();
-            // The customizer is optional; when none was given the source is returned as the
-            // manager made it.
-            m_fnCustomize?.Invoke(source);
-            return source;
+            if (Site == null)
+            {
+                throw new ArgumentNullException("Site");
+            }
+
+            // The factory always receives the manager from the site's host, so every source built
+            // here shares it; what happens when the host lacks one rests on
+            // GetGlobalProtocolManager.
+            ProtocolManager ProtocolManager     = SourceCreator.GetGlobalProtocolManager(Site);
+
+            return m_fnCreator(ProtocolManager);
         }
     }
 }

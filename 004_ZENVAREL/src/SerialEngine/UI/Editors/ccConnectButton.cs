@@ -18,7 +18,7 @@ namespace ZENVAREL.SerialEngine.UI.Editors
         SerialSource m_Source;
         protected int m_nAnimationPhase;
         bool m_bCanConnect = true;
-        readonly Timer m_tmrAnnimation = new Timer();
+        readonly Timer m_tmrAnimation = new Timer();
         public ccConnectButton()
         {
             Appearance = Appearance.Button;
@@ -40,14 +40,14 @@ namespace ZENVAREL.SerialEngine.UI.Editors
             ParentChanged += ccConnectButton_ParentChanged;
 
             // At 250 ms per frame, the four connecting frames cycle once per second.
-            m_tmrAnnimation.Interval = 250;
-            m_tmrAnnimation.Tick += tmrAnnimation_Tick;
+            m_tmrAnimation.Interval = 250;
+            m_tmrAnimation.Tick += tmrAnimation_Tick;
 
             // With no source yet, this disables the button until one is assigned.
             UpdateControls();
         }
 
-        void tmrAnnimation_Tick(object sender, EventArgs e)
+        void tmrAnimation_Tick(object sender, EventArgs e)
         {
             Image = GetImage(ConnectionState.Connecting);
         }
@@ -55,8 +55,8 @@ namespace ZENVAREL.SerialEngine.UI.Editors
         protected override void Dispose(bool disposing)
         {
             // Stop the timer before disposing it so no Tick can swap the image during teardown.
-            m_tmrAnnimation.Enabled = false;
-            m_tmrAnnimation.Dispose();
+            m_tmrAnimation.Enabled = false;
+            m_tmrAnimation.Dispose();
             DetachEvents();
             base.Dispose(disposing);
         }
@@ -106,11 +106,11 @@ namespace ZENVAREL.SerialEngine.UI.Editors
             {
                 // Restart from the first frame each time connecting begins.
                 m_nAnimationPhase = 0;
-                m_tmrAnnimation.Enabled = true;
+                m_tmrAnimation.Enabled = true;
             }
             else
             {
-                m_tmrAnnimation.Enabled = false;
+                m_tmrAnimation.Enabled = false;
             }
 
             // Setting CheckState here does not raise Click, so updating from the source cannot

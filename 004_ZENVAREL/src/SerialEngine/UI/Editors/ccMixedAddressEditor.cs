@@ -26,7 +26,7 @@ namespace ZENVAREL.SerialEngine.UI.Editors
         // Indicates whether the IP editor has a broadcast button.
         // false: No button, IP address textbox only.
 
-        public bool EnableIPBroadcaseButton
+        public bool EnableIPBroadcastButton
         {
             get
             {

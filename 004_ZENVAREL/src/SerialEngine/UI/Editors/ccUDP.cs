@@ -21,7 +21,7 @@ namespace ZENVAREL.SerialEngine.UI.Editors
             m_Source = Source;
             ccDestination.AvailableAddressTypes = EndPointAddressTypes.All;
             ccDestination.Selector = cbAddressType;
-            ccDestination.EnableIPBroadcaseButton = true;
+            ccDestination.EnableIPBroadcastButton = true;
             Controls.Add(new Label { Text = "Port", Location = new Point(3, Row2 + 3), AutoSize = true });
             Controls.AddRange(new Control[] { numPort, cbAddressType, ccDestination });
             numPort.Value = Source.PortNumber;

@@ -39,7 +39,7 @@ namespace ZENVAREL.SerialEngine.UI.Editors
             cbAddressType.TabIndex = 56;
             ccMixedAddressEditor1.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
             ccMixedAddressEditor1.AvailableAddressTypes = EndPointAddressTypes.All;
-            ccMixedAddressEditor1.EnableIPBroadcaseButton = true;
+            ccMixedAddressEditor1.EnableIPBroadcastButton = true;
             ccMixedAddressEditor1.Location = new Point(127, 16);
             ccMixedAddressEditor1.Name = "ccMixedAddressEditor1";
             ccMixedAddressEditor1.Selector = cbAddressType;

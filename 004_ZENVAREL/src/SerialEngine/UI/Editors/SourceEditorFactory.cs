@@ -74,13 +74,13 @@ namespace ZENVAREL.SerialEngine.UI.Editors
 
             // The cast checks that the source really is a TSource. A mismatched source fails here
             // with a message naming both types, rather than inside the constructor.
-            var rs232source = GenericSource as TSource;
-            if (rs232source == null)
+            var source = GenericSource as TSource;
+            if (source == null)
             {
                 throw new SourceEditorFactoryException(GenericSource,
                     string.Format("Unable to create a {0} source editor for {1}", typeof(TImplementation), GenericSource));
             }
-            return (TImplementation)Activator.CreateInstance(typeof(TImplementation), ssm, rs232source);
+            return (TImplementation)Activator.CreateInstance(typeof(TImplementation), ssm, source);
         }
     }
 

@@ -202,28 +202,28 @@ namespace ZENVAREL.SerialEngine.UI.Editors
                         break;
                 }
             }
-            catch (System.IO.IOException where)
+            catch (System.IO.IOException ex)
             {
-                var message = where.Message;
+                var message = ex.Message;
                 // For this one HResult, the port error is shown with a hint about the baud rate.
-                if (where.HResult == -2147024809)
+                if (ex.HResult == -2147024809)
                 {
-                    message = where.Message + " The baud rate may be invalid";
+                    message = ex.Message + " The baud rate may be invalid";
                 }
 
                 MessageBox.Show(this, message);
             }
-            catch (Exception where) when (where is ApplicationException || where is UnauthorizedAccessException)
+            catch (Exception ex) when (ex is ApplicationException || ex is UnauthorizedAccessException)
             {
                 var errorReportingEngine = AppServices.GetService<IErrorReportingEngine>();
                 if (errorReportingEngine != null)
                 {
                     // When the reporting engine is registered, it replaces the global handler, so
                     // the error is reported only once.
-                    errorReportingEngine.Report(where, true);
+                    errorReportingEngine.Report(ex, true);
                     return;
                 }
-                GlobalErrorHandler.ReportError(where, true);
+                GlobalErrorHandler.ReportError(ex, true);
             }
         }
 

@@ -31,7 +31,7 @@ namespace ZENVAREL.SerialEngine.UI.Editors
         public override SerialSource Create (SerialSourceManager ssm, ISite Site)
         {
             SharedRS232Port src = ssm.CreateSource<SharedRS232Port> ();
-            ((SharedRS232Port)src).PortName = this.Port;
+            src.PortName = this.Port;
 
             return src;
         }

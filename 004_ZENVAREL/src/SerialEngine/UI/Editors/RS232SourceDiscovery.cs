@@ -30,7 +30,7 @@ namespace ZENVAREL.SerialEngine.UI.Editors
                 // appear depends on the port manager.
                 sources.AddRange(
                     from porthandle in m_PortManager.GetSerialPortNames(false, false, false, null)
-                    select new CreateRS232Source( porthandle.Name ) as SourceCreator);
+                    select new CreateRS232Source( porthandle.Name ));
             }
             return sources;
         }

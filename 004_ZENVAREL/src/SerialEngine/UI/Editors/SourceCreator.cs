@@ -5,7 +5,7 @@ using System.ComponentModel;
 
 namespace ZENVAREL.SerialEngine.UI.Editors
 {
-    //// <summary>
+    /// <summary>
     /// Makes it possible to create a serial source
     /// For standard sources, it is the editor
     /// For other components (such as an input source), the creator is a special context menu item
@@ -38,7 +38,7 @@ namespace ZENVAREL.SerialEngine.UI.Editors
         }
 
         /// <summary>
-        /// Shorten snippets for grabbing the source manager form the current site
+        /// Shorten snippets for grabbing the source manager from the current site
         /// </summary>
         protected static SerialSourceManager GetSourceManager(ISite Site)
         {

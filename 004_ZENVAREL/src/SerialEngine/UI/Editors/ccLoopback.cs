@@ -92,7 +92,7 @@ namespace ZENVAREL.SerialEngine.UI.Editors
         }
         #endregion 
 
-        #region Methodss
+        #region Methods
         private void UpdateState(bool bConnected)
         {
             // A source can be removed only while it is disconnected.

@@ -7,11 +7,11 @@ namespace ZENVAREL.Sources.Xbee
     /// <summary>
     /// Lets one of the sub-sources send a packet out through the shared port
     /// </summary>
-    internal class RemoteXBeeDestionation : IXBeeDestination
+    internal class RemoteXBeeDestination : IXBeeDestination
     {
         private readonly SharedXbeePort m_Source;
 
-        public RemoteXBeeDestionation(SharedXbeePort Source)
+        public RemoteXBeeDestination(SharedXbeePort Source)
         {
             m_Source = Source ?? throw new ArgumentNullException(nameof(Source));
         }

@@ -441,7 +441,7 @@ namespace ZENVAREL.SerialEngine.Xbee
                 }
 
                 if (packet.DiscoveryStatus.HasFlag(XBeeConst.EDiscoveryStatus.EXTENDED_TIMEOUT_DISCOVERY)) {
-                    ++m_Stats.Tx_TimoutDiscovery;
+                    ++m_Stats.Tx_TimeoutDiscovery;
                 }
 
                 if (packet.DiscoveryStatus == XBeeConst.EDiscoveryStatus.NOT_AVAILABLE) {

@@ -30,7 +30,7 @@ namespace ZENVAREL.SerialEngine.Sources.Xbee
             this.Tx_NoDiscoveryOverhead = Template.Tx_NoDiscoveryOverhead;
             this.Tx_AddressDiscovered = Template.Tx_AddressDiscovered;
             this.Tx_RouteDiscovered = Template.Tx_RouteDiscovered;
-            this.Tx_TimoutDiscovery = Template.Tx_TimoutDiscovery;
+            this.Tx_TimeoutDiscovery = Template.Tx_TimeoutDiscovery;
             this.Modem_NodeReset = Template.Modem_NodeReset;
             this.Modem_WatchdogReset = Template.Modem_WatchdogReset;
             this.Modem_Associated = Template.Modem_Associated;
@@ -57,10 +57,7 @@ namespace ZENVAREL.SerialEngine.Sources.Xbee
         public Int32 Tx_NoDiscoveryOverhead { get; internal set; }
         public Int32 Tx_AddressDiscovered { get; internal set; }
         public Int32 Tx_RouteDiscovered { get; internal set; }
-        /// <summary>
-        /// The name is spelled Tx_TimoutDiscovery; renaming it breaks every caller.
-        /// </summary>
-        public Int32 Tx_TimoutDiscovery { get; internal set; }
+        public Int32 Tx_TimeoutDiscovery { get; internal set; }
 
         // Modem Counters
         public Int32 Modem_NodeReset { get; internal set; }

@@ -16,7 +16,7 @@ namespace ZENVAREL.SerialEngine
         public const string TypeId = "SharedXbeePort";
 
         readonly MultiDataProcessorManager<XBeeDeviceAddress> m_DataProcessor;
-        readonly XbeePacketManager m_PacketManager;
+        readonly XBeePacketManager m_PacketManager;
 
         internal SharedXbeePort(ProtocolManager GlobalProtocolProvider)
             : base(
@@ -66,9 +66,9 @@ namespace ZENVAREL.SerialEngine
             return Manager;
         }
 
-        private XbeePacketManager SetupPacketManager()
+        private XBeePacketManager SetupPacketManager()
         {
-            XbeePacketManager Manager = new XbeePacketManager(this);
+            XBeePacketManager Manager = new XBeePacketManager(this);
             Manager.ReceivedXBeeNodeData += new EventHandler<ReceivedXBeeNodeDataEventArgs>(this.PacketManager_RXMessageReceived);
 
             return Manager;

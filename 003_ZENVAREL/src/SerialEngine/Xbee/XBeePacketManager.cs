@@ -14,13 +14,13 @@ namespace ZENVAREL.SerialEngine.Xbee
     /// frame type, keeps per-frame statistics and an address book of nodes seen. Every piece of
     /// mutable state is guarded by m_oLock.
     /// </summary>
-    internal class XbeePacketManager : IXBeeProtocolHandler
+    internal class XBeePacketManager : IXBeeProtocolHandler
     {
         /// <summary>
-        /// Initialize a new instance of the XbeePacketManager class.
+        /// Initialize a new instance of the XBeePacketManager class.
         /// </summary>
         /// <param name="Source">The SharedXbeePort instance that sits on top of this.</param>
-        public XbeePacketManager(SharedXbeePort Source)
+        public XBeePacketManager(SharedXbeePort Source)
         {
             if (Source == null) throw new ArgumentNullException("Source");
             m_Source = Source;

@@ -518,7 +518,7 @@ namespace ZENVAREL.SerialEngine
             if (abyData == null || abyData.Length == 0)
                 return;
 
-            IPEndPoint Address = ResolveIPAddres(m_RemoteAddress);
+            IPEndPoint Address = ResolveIPAddress(m_RemoteAddress);
             m_Port.Write(Address, abyData, 0, abyData.Length);
         }
 
@@ -536,7 +536,7 @@ namespace ZENVAREL.SerialEngine
         }
         #endregion
 
-        private IPEndPoint ResolveIPAddres(IInternetAddress Destination)
+        private IPEndPoint ResolveIPAddress(IInternetAddress Destination)
         {
             if (Destination == null) throw new ArgumentNullException("Destination");
 

@@ -321,7 +321,7 @@ namespace ZENVAREL.SerialEngine
 
         private void Write(IEndPointAddress Destination, byte[] abyData, int nOffset, int nCount)
         {
-            var RemoteEndPoint = ResolveIPAddres(Destination);
+            var RemoteEndPoint = ResolveIPAddress(Destination);
             Write(RemoteEndPoint, abyData, nOffset, nCount);
         }
 
@@ -382,7 +382,7 @@ namespace ZENVAREL.SerialEngine
         /// Blocks the caller until the address resolves. Task.Run keeps the blocking Result off any
         /// captured synchronization context, and resolution failures surface as AggregateException.
         /// </summary>
-        private IPEndPoint ResolveIPAddres(IEndPointAddress Destination)
+        private IPEndPoint ResolveIPAddress(IEndPointAddress Destination)
         {
             if (Destination == null) 
                 throw new ArgumentNullException(nameof(Destination));

@@ -41,7 +41,7 @@ namespace ZENVAREL.SerialEngine.Protocols
             m_Source.Disposed += Source_Disposed;
 
             m_TransmitTimer = new System.Timers.Timer(m_nTransmitInterval);
-            m_TransmitTimer.Elapsed += TransmitTimer_Ellapsed;
+            m_TransmitTimer.Elapsed += TransmitTimer_Elapsed;
             // AutoReset keeps ticking until the queue runs dry; Queue starts the timer and the
             // tick that takes the last message stops it.
             m_TransmitTimer.AutoReset = true;
@@ -108,7 +108,7 @@ namespace ZENVAREL.SerialEngine.Protocols
         /// one is still sending does nothing, so messages go out one at a time and in order; the
         /// timer keeps running while messages wait.
         /// </summary>
-        private void TransmitTimer_Ellapsed(object sender, EventArgs e)
+        private void TransmitTimer_Elapsed(object sender, EventArgs e)
         {
             if (!Monitor.TryEnter(m_oSendLock))
                 return;

@@ -891,14 +891,14 @@ namespace ZENVAREL.SerialEngine.Xbee
         /// <returns>An array containing the sender address.</returns>
         public byte[] FindSenderAddressLow(List<byte> abyEscapedBuffer)
         {
-            byte[] SenderAddresLow = new byte[4];
+            byte[] SenderAddressLow = new byte[4];
             // Bytes 6–9, most significant first, as GetAddressAsInt expects.
             for (int i = START_OF_SENDER_ADDRESS_LOW; i < START_OF_NODE_IDENTIFIER; i++)
             {
-                SenderAddresLow[i - START_OF_SENDER_ADDRESS_LOW] = abyEscapedBuffer[i];
+                SenderAddressLow[i - START_OF_SENDER_ADDRESS_LOW] = abyEscapedBuffer[i];
             }
 
-            return SenderAddresLow;
+            return SenderAddressLow;
         }
 
         /// <summary>

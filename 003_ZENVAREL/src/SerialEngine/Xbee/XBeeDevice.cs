@@ -71,4 +71,33 @@ namespace ZENVAREL.SerialEngine.Xbee
                         Address.ToString(), sLocation, sType, sNodeIdentifier);
         }
     }
+
+    /// <summary>
+    /// Where an XBee device sits relative to this host.
+    /// </summary>
+    public enum eDeviceLocation
+    {
+        Unknown,
+        Local,
+        Remote,
+        NotPresent,
+        /// <summary>
+        /// The local device that answers commands: the first to answer a node discovery.
+        /// </summary>
+        LocalCommandMaster,
+        LocalCommandAvailable,
+        southbound = LocalCommandMaster,
+    }
+
+    /// <summary>
+    /// Role of the device in the XBee network.
+    /// </summary>
+    public enum eDeviceType
+    {
+        Unknown,
+        Coordinator,
+        Router,
+        EndDevice,
+        NotPresent,
+    }
 }

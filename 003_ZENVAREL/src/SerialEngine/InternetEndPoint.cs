@@ -49,7 +49,7 @@ namespace ZENVAREL.SerialEngine
         {
             InternetEndPoint Convert = other as InternetEndPoint;
             return Convert != null
-                && (object)m_Port == (object)Convert.m_Port
+                && m_Port == Convert.m_Port
                 && m_RemoteAddress.Equals(Convert.m_RemoteAddress);
         }
 

@@ -10,9 +10,9 @@ namespace ZENVAREL.SerialEngine
     public interface IInternetAddress : IEndPointAddress,IEquatable<IEndPointAddress>,IEquatable<IInternetAddress>
     {
         /// <summary>
-        /// Hides the inherited GetTypeId.
+        /// The "type" attribute saved with the address, which IPEndPointAddressBase.Create reads back.
         /// </summary>
-        new String GetTypeId();
+        String GetTypeId();
         /// <summary>
         /// Resolution may do a DNS lookup; the async form keeps the UI thread free.
         /// </summary>

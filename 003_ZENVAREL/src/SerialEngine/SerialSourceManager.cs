@@ -369,7 +369,7 @@ namespace ZENVAREL.SerialEngine
                 // The event subscription happens under the same lock as the add, so no state
                 // change is missed between the two.
                 m_Sources.Add(NewSource);
-                NewSource.ConnectionStateChanged += new EventHandler<ConnectionStateChanged>(Source_ConnectionStateChanged);
+                NewSource.ConnectionStateChanged += Source_ConnectionStateChanged;
             }
 
             RaiseNewSource(NewSource);

@@ -69,7 +69,7 @@ namespace ZENVAREL.SerialEngine
         private XBeePacketManager SetupPacketManager()
         {
             XBeePacketManager Manager = new XBeePacketManager(this);
-            Manager.ReceivedXBeeNodeData += new EventHandler<ReceivedXBeeNodeDataEventArgs>(this.PacketManager_RXMessageReceived);
+            Manager.ReceivedXBeeNodeData += PacketManager_RXMessageReceived;
 
             return Manager;
         }

@@ -21,9 +21,8 @@ namespace ZENVAREL.Protocols
         /// </summary>
         public void RegisterEncoders(string strBasePath)
         {
-            ImplementationSearchEngine<IMessageEncoder, MessageEncoderAttribute> x = new ImplementationSearchEngine<IMessageEncoder, MessageEncoderAttribute>(true, false);
-            List<Implementation<IMessageEncoder, MessageEncoderAttribute>> x2 = x.Search(strBasePath, "dll", SearchOption.TopDirectoryOnly);
-            x2.ForEach(y => RegisterEncoderCallback(y.Implementer, y.Attributes));
+            RegisterEncoders(new ImplementationSearchEngine<IMessageEncoder, MessageEncoderAttribute>(true, false)
+                .Search(strBasePath, "dll", SearchOption.TopDirectoryOnly));
         }
         private void RegisterEncoderCallback(Type DecoderType, MessageEncoderAttribute Metadata)
         {

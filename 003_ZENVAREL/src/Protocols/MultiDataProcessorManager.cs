@@ -129,8 +129,7 @@ namespace ZENVAREL.Protocols
 					ThrowIfDisposed();
 					// Copied to a list inside the lock, so callers can enumerate it after the lock
 					// is released.
-					var Retval = (from dp in m_DataProcessors.Values select dp.Address).ToList();
-					return Retval;
+					return m_DataProcessors.Values.Select(dp => dp.Address).ToList();
 				}
 			}
 		}
@@ -377,8 +376,7 @@ namespace ZENVAREL.Protocols
 				{
 					// Snapshot array taken under the lock, so diagnostics can enumerate it while
 					// processors are added or released.
-					var Retval = m_DataProcessors.Values.Cast<IDataProcessorDiagnostics>().ToArray();
-					return Retval;
+					return m_DataProcessors.Values.Cast<IDataProcessorDiagnostics>().ToArray();
 				}
 			}
 		}

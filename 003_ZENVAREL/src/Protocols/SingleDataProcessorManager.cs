@@ -92,8 +92,7 @@ namespace ZENVAREL.Protocols
 			{
 				ThrowIfDisposed();
 				// A new one-element array on every call, so callers cannot alter internal state.
-				var Retval = new IEndPointAddress[] { m_Processor.Address };
-				return Retval;
+				return new IEndPointAddress[] { m_Processor.Address };
 			}
 		}
 

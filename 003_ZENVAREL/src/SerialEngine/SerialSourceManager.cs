@@ -406,9 +406,7 @@ namespace ZENVAREL.SerialEngine
 
             var PortsToClose = IdentifyPortsToClose(strPorts, out bool bCloseAll);
 
-            var Closed = DisconnectOpenPorts(PortsToClose, bCloseAll);
-
-            return Closed;
+            return DisconnectOpenPorts(PortsToClose, bCloseAll);
         }
 
         private static List<string> IdentifyPortsToClose(string strPorts, out bool bCloseAll)

@@ -69,14 +69,12 @@ namespace ZENVAREL.SerialEngine
 
         private MultiDataProcessorManager<IPEndPoint> SetupDataProcessing(ProtocolManager ProtocolProvider)
         {
-            MultiDataProcessorManager<IPEndPoint> Manager = new MultiDataProcessorManager<IPEndPoint>(
+            return new MultiDataProcessorManager<IPEndPoint>(
                 this,
                 ProtocolProvider,
                 EqualityComparer<IPEndPoint>.Default,
                 address => new InternetEndPoint(new RawIPAddress(address), this),
                 true);
-
-            return Manager;
         }
 
         #region Saving and Loading Settings

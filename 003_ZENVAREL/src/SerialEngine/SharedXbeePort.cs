@@ -55,15 +55,12 @@ namespace ZENVAREL.SerialEngine
 
         private MultiDataProcessorManager<XBeeDeviceAddress> SetupDataProcessing(ProtocolManager GlobalProtocolProvider)
         {
-            MultiDataProcessorManager<XBeeDeviceAddress> Manager =
-                new MultiDataProcessorManager<XBeeDeviceAddress>(
-                    this,
-                    GlobalProtocolProvider,
-                    EqualityComparer<XBeeDeviceAddress>.Default,
-                    address => new XBeeEndPoint(address, this),
-                    false);
-
-            return Manager;
+            return new MultiDataProcessorManager<XBeeDeviceAddress>(
+                this,
+                GlobalProtocolProvider,
+                EqualityComparer<XBeeDeviceAddress>.Default,
+                address => new XBeeEndPoint(address, this),
+                false);
         }
 
         private XBeePacketManager SetupPacketManager()

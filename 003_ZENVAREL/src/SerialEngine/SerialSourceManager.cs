@@ -328,7 +328,7 @@ namespace ZENVAREL.SerialEngine
                 lock (m_oLock)
                 {
                     // IsConnected is read for every source while the lock is held.
-                    return m_Sources.Items.Where(s => s.IsConnected).Any();
+                    return m_Sources.Items.Any(s => s.IsConnected);
                 }
             }
         }
@@ -417,7 +417,7 @@ namespace ZENVAREL.SerialEngine
             // sets close-all. A "*" anywhere closes every connected source, and the names are
             // still returned.
             var Tokens = strPorts.Split(',');
-            var Normalized = new List<string>(Tokens.Count());
+            var Normalized = new List<string>(Tokens.Length);
 
             foreach (var token in Tokens)
             {

@@ -728,7 +728,7 @@ namespace ZENVAREL.SerialEngine
             }
             catch (TimeoutException ex)
             {
-                throw new SerialConnectionException(string.Format(Resources.Err_WriteTimeout), ex);
+                throw new SerialConnectionException(Resources.Err_WriteTimeout, ex);
             }
         }
 

@@ -75,7 +75,7 @@ namespace ZENVAREL.SerialEngine
 		/// </summary>
 		public bool Contains(SerialSource Source)
 		{
-		    return Items.FirstOrDefault(x => ReferenceEquals(x, Source)) != null;
+		    return Items.Any(x => ReferenceEquals(x, Source));
 		}
 	}
 }

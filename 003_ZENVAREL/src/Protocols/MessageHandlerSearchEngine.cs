@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.Reflection;
 using ZENVAREL.SerialEngine.Protocols;
 
@@ -24,9 +23,6 @@ namespace ZENVAREL.Protocols
         /// </summary>
         public void FindHandlers(Action<MessageHandlerAttribute, Type> FoundHandler)
         {
-            // The stopwatch is started but its result is never read.
-            var stopwatch = Stopwatch.StartNew();
-
             foreach (var LoadedAssembly in AppDomain.CurrentDomain.GetAssemblies())
             {
                 // This is a plain string prefix test, so it is case-sensitive and

@@ -33,8 +33,7 @@ namespace ZENVAREL.SerialEngine
                 throw new ArgumentNullException("abyPayload");
 
             this.StartByte = 0x7E;
-            // This is the hex literal 0x10, with a leading zero.
-            this.FrameType = 0x010;
+            this.FrameType = 0x10;
             this.FrameID = 0x01;        //no reply sent if 0
             this.RemoteDeviceAddress = aRemoteDeviceAddress;
             this.NetworkAddress = XBeeConst.UNKNOWN_NETWORK_ADDRESS;

@@ -43,32 +43,32 @@ namespace ZENVAREL.SerialEngine
             // Each entry pairs a constructor for a new source with one that takes a persisted id,
             // so a loaded project keeps its ids.
             m_SourceFactory.RegisterSource(
-                "SharedRS232Port",
+                SharedRS232Port.TypeId,
                 pm => new SharedRS232Port(pm),
                 (pm, nId) => new SharedRS232Port(pm, nId));
 
             m_SourceFactory.RegisterSource(
-                "SharedUDPPort",
+                SharedUDPPort.TypeId,
                 pm => new SharedUDPPort(pm),
                 (pm, nId) => new SharedUDPPort(pm, nId));
 
             m_SourceFactory.RegisterSource(
-                "SharedXbeePort",
+                SharedXbeePort.TypeId,
                 pm => new SharedXbeePort(pm),
                 (pm, nId) => new SharedXbeePort(pm, nId));
 
             m_SourceFactory.RegisterSource(
-                "SharedTCPServerPort",
+                SharedTCPServerPort.TypeId,
                 pm => new SharedTCPServerPort(pm),
                 (pm, nId) => new SharedTCPServerPort(pm, nId));
 
             m_SourceFactory.RegisterSource(
-                "SharedTCPClientPort",
+                SharedTCPClientPort.TypeId,
                 pm => new SharedTCPClientPort(pm),
                 (pm, nId) => new SharedTCPClientPort(pm, nId));
 
             m_SourceFactory.RegisterSource(
-                "SharedMergeSource",
+                SharedMergedSource.TypeId,
                 pm => new SharedMergedSource(pm),
                 (pm, nId) => new SharedMergedSource(pm, nId));
 

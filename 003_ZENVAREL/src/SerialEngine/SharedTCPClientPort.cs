@@ -27,7 +27,7 @@ namespace ZENVAREL.SerialEngine
 		private IInternetAddress m_ClientAddress = RawIPAddress.LocalHost(23);
 
 		public SharedTCPClientPort(ProtocolManager GlobalProtocolProvider)
-			: base("SharedTCPClientPort", GlobalProtocolProvider, ZENVAREL.SerialEngine.Properties.Resources.DefaultTCPClientName)
+			: base(TypeId, GlobalProtocolProvider, ZENVAREL.SerialEngine.Properties.Resources.DefaultTCPClientName)
 		{
 			m_DataProcessor = new SingleDataProcessorManager(this, GlobalProtocolProvider, false);
 		}
@@ -38,7 +38,7 @@ namespace ZENVAREL.SerialEngine
 		/// <param name="GlobalProtocolProvider"></param>
 		/// <param name="nSourceId"></param>
 		public SharedTCPClientPort(ProtocolManager GlobalProtocolProvider, int nSourceId)
-			: base("SharedTCPClientPort", GlobalProtocolProvider, ZENVAREL.SerialEngine.Properties.Resources.DefaultTCPClientName, nSourceId)
+			: base(TypeId, GlobalProtocolProvider, ZENVAREL.SerialEngine.Properties.Resources.DefaultTCPClientName, nSourceId)
 		{
 			m_DataProcessor = new SingleDataProcessorManager(this, GlobalProtocolProvider, false);
 		}

@@ -14,8 +14,8 @@ namespace ZENVAREL.Install
         /// <param name="ProtocolManager">Manager to update</param>
         /// <param name="Services">Set of services that the <see cref="ProtocolManager"/> can use.</param>
         /// <remarks>
-        /// This is used to configure the protocols that can be installed when a connected is made.
-        /// Some connections are limited in the portocols they support.
+        /// This is used to configure the protocols that can be installed when a connection is made.
+        /// Some connections are limited in the protocols they support.
         /// </remarks>
         void InstallProtocols(ProtocolManager ProtocolManager, IServiceProvider Services);
     }

@@ -71,7 +71,7 @@ namespace ZENVAREL.Protocols
                 strText = string.Empty;
             }
 
-            // Parse the text string for countrol characters
+            // Parse the text string for control characters
             bool bProcessingEscapedCharacter = false;
             bool bHexCharacter = false, bHexCharacter2 = false;
             int iHex = 0;

@@ -3,7 +3,7 @@ using System.Text;
 namespace ZENVAREL.Protocols
 {
     /// <summary>
-    /// This class encodes sends data to the underlying source.
+    /// This class encodes data and sends it to the underlying source.
     /// It will base 64 encode it and pass it down the pipe.
     /// </summary>
     [MessageEncoder(typeof(IBase64Destination), EncoderId, "MegunoLink Base 64 binary encoder")]

@@ -31,7 +31,7 @@ namespace ZENVAREL.Protocols
         }
 
         /// <summary>
-        /// Copies the provded array into the message
+        /// Copies the provided bytes into the message
         /// </summary>
         /// <param name="eData"></param>
         public BinaryMessage(IEnumerable<byte> eData)

@@ -5,7 +5,7 @@ using System.Linq;
 namespace ZENVAREL.Protocols
 {
     /// <summary>
-    /// Cached list o that allows for a fast caching of a list of values, while identifying the list needs to be updated
+    /// A list whose snapshot array is cached and rebuilt only after the list has changed
     /// </summary>
     /// <typeparam name="T"></typeparam>
     internal class CachedList<T>

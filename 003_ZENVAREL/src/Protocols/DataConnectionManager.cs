@@ -15,7 +15,7 @@ namespace ZENVAREL.Protocols
         /// Lookups with bIncludeParents also return the parent's matches after this instance's own.
         /// </summary>
         private readonly DataConnectionManager m_ParentDataHandlers;    // If this is a clone, the parent object
-        private readonly object m_oLock = new object();                 // Lock to prevent changes as we're enunmerating
+        private readonly object m_oLock = new object();                 // Lock to prevent changes as we're enumerating
         private readonly List<DataConnector> m_Connections = new List<DataConnector>();
 
         public DataConnectionManager(DataConnectionManager Parent = null)

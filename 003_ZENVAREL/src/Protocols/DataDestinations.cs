@@ -8,7 +8,7 @@ namespace ZENVAREL.Protocols
     /// A thread safe collection of destinations for incoming data.
     /// 
     /// <para>
-    /// IDataDestinations when a invoked will dispatch all incoming data to all of the registered data destinations.
+    /// IDataDestinations when invoked will dispatch all incoming data to all of the registered data destinations.
     /// </para>
     /// </summary>
     public interface IDataDestinations

@@ -9,7 +9,7 @@ namespace ZENVAREL.Protocols
     /// </summary>
     /// <remarks>
     /// <para>This is the primary class used to manage all of the decoders for a single data source.</para>
-    /// <para>This class provides a single instance that can be referenced by and object that requires 
+    /// <para>This class provides a single instance that can be referenced by any object that requires 
     /// access to all incoming data regardless of endpoints.</para>
     /// </remarks>
     public interface IDataProcessorManager : IDisposable
@@ -18,8 +18,8 @@ namespace ZENVAREL.Protocols
         /// Create a final destination for dispatched messages. 
         /// </summary>
         /// <remarks>
-        /// <para>Typically dispatched messages are provided to the application, but a dispatch target can be provided for chain
-        /// of decoders to be allow decoded messages to become raw data for another.</para>
+        /// <para>Typically dispatched messages are provided to the application, but a dispatch target can be provided for a chain
+        /// of decoders, so that decoded messages become raw data for another.</para>
         /// </remarks>
         /// <param name="Target"></param>
         void AddDispatchTarget(IDataProcessorManager Target);

@@ -18,7 +18,7 @@ namespace ZENVAREL.Protocols
         }
 
         /// <summary>
-        /// Use this search the loaded code for assemblies with our attributes.  This should be
+        /// Use this to search the loaded code for assemblies with our attributes.  This should be
         /// done at startup.
         /// </summary>
         public void FindHandlers(Action<MessageHandlerAttribute, Type> FoundHandler)

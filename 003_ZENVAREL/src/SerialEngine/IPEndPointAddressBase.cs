@@ -17,7 +17,7 @@ namespace ZENVAREL.SerialEngine
         /// <returns>A string containing a derived-class-type-specific id</returns>
         public abstract string GetTypeId();
 
-        /// <summary>Called by Save() to serialize derived-privider-specific properties</summary>
+        /// <summary>Called by Save() to serialize the derived class's own properties</summary>
         /// <param name="xwOut">An xml output stream positioned just after the saved type id.</param>
         protected abstract void WriteProperties(XmlWriter xwOut);
         protected abstract void WriteProperties(XElement xe);
@@ -39,7 +39,7 @@ namespace ZENVAREL.SerialEngine
 
         #endregion
 
-        /// <summary>Saveds the current state of the endpoint in XML format.</summary>
+        /// <summary>Saves the current state of the endpoint in XML format.</summary>
         /// <param name="xwOut">The destination for the state XML</param>
         public void Save(XmlWriter xwOut)
         {
@@ -105,7 +105,7 @@ namespace ZENVAREL.SerialEngine
 
         #region IEquatable<IInternetAddress> Members
 
-        /// <summary>Tests this IP address for equlity with another, derived from the type id</summary>
+        /// <summary>Tests this IP address for equality with another, derived from the type id</summary>
         /// <param name="other">The other address to compare</param>
         /// <returns>True if both are equal, false if not</returns>
         public bool Equals(IInternetAddress other)

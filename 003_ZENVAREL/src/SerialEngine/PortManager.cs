@@ -95,7 +95,7 @@ namespace ZENVAREL.SerialEngine
         /// Requests that the serial port manager actively listen for serial port add/remove
         /// notifications.
         /// </summary>
-        /// <param name="frmRecipient">The form which needs to recieve the notifications.</param>
+        /// <param name="frmRecipient">The form which needs to receive the notifications.</param>
         /// <remarks>
         /// Some platforms require the use of a form's message handler to receive the serial port
         /// add/remove notifications, so we do our best to abstract out the platform's dependencies

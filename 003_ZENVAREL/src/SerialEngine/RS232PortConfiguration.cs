@@ -164,7 +164,7 @@ namespace ZENVAREL.SerialEngine
         }
 
         /// <summary>
-        /// Initializes the properties of this object to those of a given RS323PortConfiguration object.
+        /// Initializes the properties of this object to those of a given RS232PortConfiguration object.
         /// </summary>
         /// <param name="Source">The RS232PortConfiguration object to copy properties from.</param>
         public void CopyFrom (RS232PortConfiguration Source)

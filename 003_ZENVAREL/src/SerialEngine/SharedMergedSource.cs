@@ -10,8 +10,8 @@ using System.Threading.Tasks;
 namespace ZENVAREL.SerialEngine
 {
     /// <summary>
-	/// This merges other serial sources together into one source we can read data fromm and write
-	/// to. This is for time when we talk to mixed ports, e.g. a section of the ports via a
+	/// This merges other serial sources together into one source we can read data from and write
+	/// to. This is for times when we talk to mixed ports, e.g. a section of the ports via a
 	/// RS232 SourceAdapter, and another section over TCP.
 	/// </summary>
 	public class SharedMergedSource : SerialSource

@@ -14,7 +14,7 @@ using Resources = ZENVAREL.SerialEngine.Properties.Resources;
 namespace ZENVAREL.SerialEngine
 {
     /// <summary>
-    /// Shared RS232 port which can be shared between mutliple modules
+    /// Shared RS232 port which can be shared between multiple modules
     /// </summary>
     public class SharedRS232Port : SerialSource
     {
@@ -637,7 +637,7 @@ namespace ZENVAREL.SerialEngine
         #region Sending & receiving
         
         /// <summary>
-        /// CanWrite determines if data can be writting to this source. 
+        /// CanWrite determines if data can be written to this source. 
         /// It has to be connected.
         /// </summary>
         public bool CanWrite => IsConnected;

@@ -14,7 +14,7 @@ using Resources = ZENVAREL.SerialEngine.Properties.Resources;
 namespace ZENVAREL.SerialEngine
 {
     /// <summary>
-    ///   A Shared UDP port that allows for communiation on UDP.
+    ///   A Shared UDP port that allows for communication on UDP.
     /// </summary>
     public class SharedUDPPort : BaseNetworkConnection, IInternetSource, INetworkSource
     {
@@ -67,7 +67,6 @@ namespace ZENVAREL.SerialEngine
         /// </summary>
         private MultiDataProcessorManager<IInternetAddress> SetupDataProcessing(ProtocolManager ProtocolProvider)
         {
-            // create a new instance of the 
             return new MultiDataProcessorManager<IInternetAddress>(
                 this,
                 ProtocolProvider,
@@ -117,7 +116,7 @@ namespace ZENVAREL.SerialEngine
             // get port number
             m_PortNumber = GetOrDefault(xnSource, "port-number", m_PortNumber);
 
-            // loadd destination
+            // load destination
             var xnDestination = xnSource[PersistedDestinationName];
             // A missing destination resets to an empty RawIPAddress rather than keeping the
             // current one.

@@ -3,13 +3,13 @@ using System;
 namespace ZENVAREL.SerialEngine
 {
     /// <summary>
-    /// The exception thrown by internet based sources when an unkown desination 
+    /// The exception thrown by internet based sources when an unknown destination 
     /// (i.e. an IPAddress not currently instanced as a data endpoint) is specified.
     /// </summary>
     public class UnknownDestinationException : ApplicationException
     {
         /// <summary>
-        /// The destinations that was requested, but not known to the source.
+        /// The destination that was requested, but not known to the source.
         /// </summary>
         public object Destination { get; }
 

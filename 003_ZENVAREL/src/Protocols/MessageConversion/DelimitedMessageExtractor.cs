@@ -9,7 +9,7 @@ namespace ZENVAREL.Protocols.MessageConversion
 	/// and end bytes.
 	/// <para>
 	/// This class stores some state and will only behave 
-	/// reasonablly if you constantly supply the byte stream to it
+	/// reasonably if you constantly supply the byte stream to it
 	/// in order.
 	/// </para>
 	/// </summary>

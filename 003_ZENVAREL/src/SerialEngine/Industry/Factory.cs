@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace ZENVAREL.SerialEngine.Industry
 {
-    // This attribute is applied to the various converters to allow them to describe themselters to the factory.
+    // This attribute is applied to the various converters to allow them to describe themselves to the factory.
     public class CreatableAttribute : Attribute
     {
         public String Id { get; set; }

@@ -20,7 +20,7 @@ namespace ZENVAREL.SerialEngine.Simulation
         /// <param name="sw">Destination for persistence.</param>
         void Save (IStoreWriter sw);
         /// <summary>
-        /// Stive reading from storage.
+        /// Restore this object from storage.
         /// </summary>
         /// <param name="reader">Source.</param>
         void Load (IStoreReader reader);

@@ -189,7 +189,7 @@ namespace ZENVAREL.SerialEngine.Xbee
         }
 
         /// <summary>
-        /// Retrieves an enumerator for a snapshop collection of device addresses
+        /// Retrieves an enumerator for a snapshot collection of device addresses
         /// </summary>
         public IEnumerable<XBeeDevice> XbeeAddresses {
             // Returns a copy taken under the lock, so callers can enumerate it freely while frames
@@ -569,7 +569,7 @@ namespace ZENVAREL.SerialEngine.Xbee
                     newDevice = new XBeeDevice(nAddressValue, eDevType, devLocation, sNodeIdentifier);
                     m_XbeeDevices.Add(nAddressValue, newDevice);
                 } else {
-                    // Some devices might not have told us there type yet (since type has never been added to responses in API mode 1... scum!)
+                    // Some devices might not have told us their type yet (type has never been added to responses in API mode 1).
                     // This is a quick work around for that.
                     if (m_XbeeDevices[nAddressValue].type == eDeviceType.Unknown && m_XbeeDevices[nAddressValue].type != eDevType) {
                         m_XbeeDevices.Remove(nAddressValue);

@@ -9,17 +9,15 @@ namespace ZENVAREL.Protocols
 	/// Data manager that serves multiple endpoints sharing one source, each with its own data processor.
 	/// </summary>
 	/// <typeparam name="TEndPointSelector">Datatype used to specify data destination -
-	/// e.g. <see cref="IModbusSlave"/> or System.Net.IPEndpoint.</typeparam>
+	/// e.g. System.Net.IPEndPoint or <see cref="ZENVAREL.SerialEngine.Xbee.XBeeDeviceAddress"/>.</typeparam>
 	/// <remarks>
 	/// 	<para>Use this data manager to handle incoming and outgoing data streams from
-	///		multiple devices of similar nature - e.g. multiple Modbus slaves sharing the same serial bus or Modbus RTU
-	///		processors spawned for each TCP socket accepted by <see cref="ZENVAREL.SerialEngine.TcpListener"/>.</para>
+	///		multiple devices of similar nature - e.g. the clients of a TCP server port, the senders to a UDP
+	///		port, or the remote radios behind an XBee port.</para>
 	/// 	<para> To use, obtain a processor for an endpoint with <see cref="GetProcessor"/>.
 	/// 	Then call <see cref="ZENVAREL.Protocols.DataProcessor.Process"/> to process all incoming data. </para>
-	///		<para>Data manager does not implement any service like
-	///		<see cref="ZENVAREL.SerialEngine.ZENVARELSerialChannel"/> for kicking off cyclic communication, using
-	///		serial timers, delaying responses on Modbus Master, spawning <see cref="ZENVAREL.SerialEngine.TcpListener"/>,
-	///		or setting up RTS/CTS on a native port - you should take care of that manually. </para>
+	///		<para>The manager does not listen, connect or read by itself - the source that owns it does that
+	///		and feeds it the data. </para>
 	/// </remarks>
 	/// <seealso cref="SingleDataProcessorManager"/>
 	/// <seealso cref="DataProcessor"/>
@@ -333,8 +331,7 @@ namespace ZENVAREL.Protocols
 		/// <summary>
 		/// Adds a data handler object that will be called to receive incoming data and packets.
 		/// </summary>
-		/// <param name="Instance">Data destination object. It provides inbound byte stream,
-		///		<see cref="IAcknowledgableMessage">Acks/Nacks</see> and final protocol packets.</param>
+		/// <param name="Instance">Data destination object, registered as TDestination.</param>
 		/// <param name="strName">Name of the instance.</param>
 		public void RegisterDestination<TDestination>(TDestination Instance, string strName = null)
 		{
@@ -349,9 +346,9 @@ namespace ZENVAREL.Protocols
 		/// </summary>
 		/// <param name="Target">Data processing manager.</param>
 		/// <remarks>
-		///		<para>For each packet, will call the protocol processors,
-		///		the <see cref="DataProcessor.RawDataReceived"/> event,
-		///	    and the <see cref="IMessageProcessor.HandleUnknown"/>.</para>
+		///		<para>Every message this manager's decoders dispatch is also delivered to the target's
+		///		<see cref="IDataProcessorManager.SourceDataDestinations"/>, with a context on the end point
+		///		that received it.</para>
 		/// </remarks>
 		/// <seealso cref="RemoveDispatchTarget(IDataProcessorManager)"/>
 		public void AddDispatchTarget(IDataProcessorManager Target)

@@ -5,13 +5,13 @@ using System.Collections.Generic;
 namespace ZENVAREL.Protocols
 {
 	/// <summary>
-	/// Analog of <see cref="DataManager"/> for use with single-channel communication.
+	/// Analog of <see cref="MultiDataProcessorManager{TEndPointSelector}"/> for use with single-channel communication.
 	/// </summary>
 	/// <remarks>
 	/// 	<para>Use this class to handle input from a <see cref="ZENVAREL.SerialEngine.SerialSource">serial source</see> or socket
 	/// 	that hosts a single logical channel. Feed the data through the
 	/// 	<see cref="Process"/> method.</para>
-	/// 	<para>The main difference between this class and <see cref="DataManager"/> is that all responses
+	/// 	<para>The main difference between this class and <see cref="MultiDataProcessorManager{TEndPointSelector}"/> is that all responses
 	///		are dispatched to the same device. This means that all communication is done at once, and there
 	///		can be only one communication at a time.</para>
 	/// </remarks>
@@ -174,9 +174,9 @@ namespace ZENVAREL.Protocols
 		/// </summary>
 		/// <param name="Target">Data processing manager.</param>
 		/// <remarks>
-		///		<para>For each packet, will call the protocol processors,
-		///		the <see cref="DataProcessor.RawDataReceived"/> event,
-		///	    and the <see cref="IMessageProcessor.HandleUnknown"/>.</para>
+		///		<para>Every message this manager's decoders dispatch is also delivered to the target's
+		///		<see cref="IDataProcessorManager.SourceDataDestinations"/>, with a context on the end point
+		///		that received it.</para>
 		/// </remarks>
 		/// <seealso cref="RemoveDispatchTarget(IDataProcessorManager)"/>
 		/// <seealso cref="Process(byte[])"/>

@@ -9,7 +9,7 @@ namespace ZENVAREL.SerialEngine
     public interface IDeviceStatusMonitor : IDisposable
     {
         /// <summary>
-        /// Register for Multicast DNS notifications.
+        /// Register for device change notifications.
         /// </summary>
         /// <param name="frmReceiver">Callback</param>
         /// <remarks>
@@ -17,7 +17,7 @@ namespace ZENVAREL.SerialEngine
         /// </remarks>
         void RegisterNotificationReceiver(Form frmReceiver);
         /// <summary>
-        /// Register for Multicast DNS notifications.
+        /// Register for device change notifications.
         /// </summary>
         /// <param name="hReceiver">HWND of client</param>
         void RegisterNotificationReceiver(IntPtr hReceiver);

@@ -34,7 +34,7 @@ namespace ZENVAREL.SerialEngine
         /// </summary>
         event EventHandler<PortEventArgs> PortAdded;
         /// <summary>
-        ///  Notification that a port has been added to the ports available.
+        /// Notification that a port has been removed from the ports available.
         /// </summary>
         event EventHandler<PortEventArgs> PortRemoved;
         /// <summary>

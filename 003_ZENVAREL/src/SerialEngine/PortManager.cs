@@ -33,9 +33,9 @@ namespace ZENVAREL.SerialEngine
                 case PlatformID.Win32Windows:
                 case PlatformID.Win32NT:
                 case PlatformID.WinCE:
-                    // Other platforms fall through to the base class.
                     return new PortManager_Windows();
                 default:
+                    // Other platforms get the base class.
                     return new PortManager();
             }
         }

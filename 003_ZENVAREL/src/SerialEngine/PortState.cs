@@ -3,7 +3,8 @@ using System;
 namespace ZENVAREL.SerialEngine
 {
     /// <summary>
-    /// A snapshot of one discovered port from the WMI query; PortName is required.
+    /// A port the port manager knows of, present or not, with the description and device id
+    /// found for it (by the WMI query on Windows); PortName is required.
     /// </summary>
     class PortState
     {

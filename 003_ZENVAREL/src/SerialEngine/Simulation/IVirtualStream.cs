@@ -41,9 +41,6 @@ namespace ZENVAREL.SerialEngine.Simulation
         /// <summary>
         /// Provide a type mask for supported engines.
         /// </summary>
-        /// <remarks>
-        /// Mask of <see cref="SerialSource.SourceTypes"/>
-        /// </remarks>
         Int32 SupportedSource { get; }
     }
 }

@@ -4,7 +4,7 @@ using ZENVAREL.Protocols;
 namespace ZENVAREL.SerialEngine.Sources {
 
     /// <summary>
-    /// Should be private to XBeeDataSource, but is exposed to permit testing.
+    /// Data end point for one remote XBee device, written through the SharedXbeePort.
     /// </summary>
     class XBeeEndPoint : IDataEndPoint, IEquatable<IDataEndPoint> {
         public bool Equals(IDataEndPoint Test)

@@ -118,7 +118,7 @@ namespace ZENVAREL.SerialEngine
 
         #endregion
 
-        #region ITCPServerPort Members
+        #region Port and destination
 
         public int PortNumber
         {
@@ -181,7 +181,7 @@ namespace ZENVAREL.SerialEngine
 
         #endregion
 
-        #region IDataSource Members
+        #region Contexts, events and sending
 
         public IDataContext GetContext(IEndPointAddress Destination)
         {
@@ -279,7 +279,7 @@ namespace ZENVAREL.SerialEngine
         }
         #endregion
 
-        #region SourceData Members
+        #region Listening and client connections
         
         protected override Task OpenConnectionAsync(CancellationToken ctAbort)
         {

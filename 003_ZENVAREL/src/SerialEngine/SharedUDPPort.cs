@@ -202,7 +202,7 @@ namespace ZENVAREL.SerialEngine
         }
         #endregion
 
-        #region IConfigurableSource Members, etc
+        #region SerialSource Members
         public override string PortDisplayName => m_PortNumber.ToString();
 
         #endregion
@@ -249,7 +249,7 @@ namespace ZENVAREL.SerialEngine
 
         #endregion
 
-        #region IConfigurableSource Members, etc that uses sockets
+        #region Connection
         protected override Task OpenConnectionAsync(CancellationToken ctAbort)
         {
             if (!IsConnected)
@@ -289,7 +289,7 @@ namespace ZENVAREL.SerialEngine
         }
         #endregion
 
-        #region Social Methods
+        #region Closing, sending and INetworkSource Members
         protected override void CloseConnection()
         {
             if (IsConnected)

@@ -77,7 +77,7 @@ namespace ZENVAREL.SerialEngine
             m_DataProcessor.RegisterDestination<IXBeeProtocolHandler>(m_PacketManager, null);
         }
 
-        #region IXBeePort Members
+        #region XBee addressing and sending
         public XBeeDeviceAddress DefaultAddress
         {
             get { return m_DataProcessor.DefaultDestination; }
@@ -192,7 +192,7 @@ namespace ZENVAREL.SerialEngine
         }
         #endregion
 
-        #region IDataSource Members
+        #region INetworkSource Members
 
         public IDataContext GetContext(IEndPointAddress Destination)
         {

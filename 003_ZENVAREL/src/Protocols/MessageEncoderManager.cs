@@ -24,11 +24,11 @@ namespace ZENVAREL.Protocols
             RegisterEncoders(new ImplementationSearchEngine<IMessageEncoder, MessageEncoderAttribute>(true, false)
                 .Search(strBasePath, "dll", SearchOption.TopDirectoryOnly));
         }
-        private void RegisterEncoderCallback(Type DecoderType, MessageEncoderAttribute Metadata)
+        private void RegisterEncoderCallback(Type EncoderType, MessageEncoderAttribute Metadata)
         {
             // One instance per encoder type, built with its Id as the sole constructor argument,
             // and shared across all its interfaces.
-            object obj = Activator.CreateInstance(DecoderType, Metadata.Id);
+            object obj = Activator.CreateInstance(EncoderType, Metadata.Id);
             foreach (var intfce in Metadata.SupportedInterfaces)
             {
                 // When RegisterAsGlobalDestination is false nothing is registered, though the

@@ -106,7 +106,7 @@ namespace ZENVAREL.Protocols
 
         public void UnregisterMessageEncodersIn(Assembly a)
         {
-            foreach (var Found in (new ImplementationSearchEngine<IMessageEncoder, MessageEncoderAttribute>(true, false).Search(a)))
+            foreach (var Found in new ImplementationSearchEngine<IMessageEncoder, MessageEncoderAttribute>(true, false).Search(a))
             {
                 UnregisterEncoder(Found.Implementer, Found.Attributes);
             }
@@ -218,9 +218,9 @@ namespace ZENVAREL.Protocols
         /// One instance is shared by every supported interface, and it is created even when none of
         /// them is registered.
         /// </summary>
-        private void RegisterEncoder(Type DecoderType, MessageEncoderAttribute Metadata)
+        private void RegisterEncoder(Type EncoderType, MessageEncoderAttribute Metadata)
         {
-            var ci = Activator.CreateInstance(DecoderType);
+            var ci = Activator.CreateInstance(EncoderType);
             foreach (var t in Metadata.SupportedInterfaces)
             {
                 if(Metadata.RegisterAsGlobalDestination && !m_GlobalDataHandlers.ContainsAny(Metadata.Id, t))
@@ -230,7 +230,7 @@ namespace ZENVAREL.Protocols
             }
         }
 
-        private void UnregisterEncoder(Type DecoderType, MessageEncoderAttribute Metadata)
+        private void UnregisterEncoder(Type EncoderType, MessageEncoderAttribute Metadata)
         {
             foreach (var t in Metadata.SupportedInterfaces)
             {

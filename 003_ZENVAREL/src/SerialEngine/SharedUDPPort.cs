@@ -167,7 +167,7 @@ namespace ZENVAREL.SerialEngine
             if (sw.SaveProjectConfiguration)
             {
                 // write port settings
-                sw.ProjectSettings.Set("port-number", (int)m_PortNumber);
+                sw.ProjectSettings.Set("port-number", m_PortNumber);
 
 
                 if (m_DataProcessor.DefaultDestination != null)

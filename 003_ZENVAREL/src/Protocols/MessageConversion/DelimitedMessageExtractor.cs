@@ -50,13 +50,10 @@ namespace ZENVAREL.Protocols.MessageConversion
 
 		/// <summary>
 		/// Adds a byte[] to the buffer.  When an incoming byte matches
-		/// the val_bEndMessage (if m_bMatchedStart is true), it will fire off
-		/// a dispatch call.  
-		/// <para>
-		/// This function takes array.
-		/// </para>
+		/// one of the end bytes after a start byte has been seen, the message
+		/// is dispatched.
 		/// </summary>
-        /// <param name="SourceData"></param>
+        /// <param name="SourceData">The bytes to add to the extractor</param>
         public void ProcessPacket(byte[] SourceData)
 		{
 			ProcessPacket(SourceData, x => DispatchPacket?.Invoke(x));
@@ -65,13 +62,11 @@ namespace ZENVAREL.Protocols.MessageConversion
 
 		/// <summary>
 		/// Adds a byte[] to the buffer.  When an incoming byte matches
-		/// the val_bEndMessage (if m_bMatchedStart is true), it will fire off
-		/// a dispatch call.  
-		/// <para>
-		/// This function takes array.
-		/// </para>
+		/// one of the end bytes after a start byte has been seen, the message
+		/// is passed to Dispatch.
 		/// </summary>
 		/// <param name="SourceData">The bytes to add to the extractor</param>
+		/// <param name="Dispatch">Called with each complete message</param>
 		public void ProcessPacket(byte[] SourceData, Action<byte[]> Dispatch)
 		{
             foreach (var bInput in SourceData)

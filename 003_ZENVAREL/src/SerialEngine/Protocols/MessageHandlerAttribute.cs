@@ -10,7 +10,8 @@ namespace ZENVAREL.SerialEngine.Protocols
     {
         #region Class data. 
         /// <summary>
-        /// Each message can have some 'settings'.  This items is the definition. 
+        /// The handler interface this attribute marks the class for; MessageHandlerSearchEngine
+        /// reports the class only when this matches the interface it searches for.
         /// </summary>
         public Type HandlerType { get; set; }
 

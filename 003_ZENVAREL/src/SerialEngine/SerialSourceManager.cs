@@ -353,8 +353,7 @@ namespace ZENVAREL.SerialEngine
             EventHelper.Dispatch(SortOrderChanged, this);
         }
 
-        #region Private Methods
-
+        #region Adding, releasing and reconnecting sources
 
         /// <summary>
         /// Add a source to the collection.  Wires up events, and triggers the new instance.
@@ -578,7 +577,7 @@ namespace ZENVAREL.SerialEngine
             }
         }
 
-        #endregion //  Private Methods
+        #endregion
 
         #region IApplicationComponentPersistor
 

@@ -365,7 +365,7 @@ namespace ZENVAREL.SerialEngine
                     TcpClient ClientConnection = await Listener.AcceptTcpClientAsync();
                     // Each client is handled without awaiting, so the loop returns straight to
                     // accepting; the continuation closes the socket however handling ends.
-                    HandleClientCommunication(ClientConnection, ctStop)
+                    _ = HandleClientCommunication(ClientConnection, ctStop)
                         .ContinueWith(t=>
                         {
                             ClientConnection.Close();

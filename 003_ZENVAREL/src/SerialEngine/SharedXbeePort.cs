@@ -13,7 +13,7 @@ namespace ZENVAREL.SerialEngine
     /// </summary>
     public class SharedXbeePort : SharedRS232Port, INetworkSource
     {
-        public const string TypeId = "SharedXbeePort";
+        public new const string TypeId = "SharedXbeePort";
 
         readonly MultiDataProcessorManager<XBeeDeviceAddress> m_DataProcessor;
         readonly XBeePacketManager m_PacketManager;

@@ -254,9 +254,12 @@ namespace ZENVAREL.Shell
 
         private async void tsConnect_Click(object sender, EventArgs e)
         {
+            // Read first: a source made here resets the toolbar to its own port and baud rate.
+            var PortName = tsPort.SelectedPort;
+            var nBaudRate = tsBaudRate.SelectedBaudRate;
             var Source = GetSerialSource();
-            Source.PortName = tsPort.SelectedPort;
-            Source.BaudRate = tsBaudRate.SelectedBaudRate;
+            Source.PortName = PortName;
+            Source.BaudRate = nBaudRate;
             try
             {
                 if (Source.IsConnected)

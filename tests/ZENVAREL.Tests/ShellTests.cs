@@ -82,5 +82,29 @@ namespace ZENVAREL.Tests
 				File.Delete(strProject);
 			}
 		}
+
+		[Fact]
+		public void TheToolbarsFirstConnectOpensANewSerialSourceOnThePortAndBaudRatePicked()
+		{
+			using (var Pair = new PtyPair())
+			using (var App = new Composition())
+			using (var Window = new MainWindow(App))
+			{
+				Window.Show();
+				Field<ToolStripPortSelector>(Window, "tsPort").SelectedPort = new RS232PortName(Pair.PortName);
+				Field<ToolStripBaudRateSelector>(Window, "tsBaudRate").SelectedBaudRate = 19200;
+				// A failed connect reports in a modal box; close it so the test ends.
+				using (var Closer = new System.Windows.Forms.Timer { Interval = 2000, Enabled = true })
+				{
+					Closer.Tick += (s, e) => Application.OpenForms.Cast<Form>().Where(x => x != Window).ToList().ForEach(x => x.Close());
+					Field<ToolStripButtonConnect>(Window, "tsConnect").PerformClick();
+				}
+				var Source = App.SourceManager.Sources.OfType<SharedRS232Port>().Single();
+				WaitFor(() => Source.IsConnected);
+				Assert.Equal(Pair.PortName, Source.PortName.Port);
+				Assert.Equal(19200, Source.BaudRate);
+				Window.Close();
+			}
+		}
 	}
 }
